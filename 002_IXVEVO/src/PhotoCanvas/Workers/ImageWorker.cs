@@ -1,0 +1,151 @@
+using System.Collections.Generic;
+using System.Threading;
+using System.Windows.Controls;
+using System.Windows.Media.Imaging;
+using IXVEVO.Helpers;
+using System.Collections;
+using System.Windows.Threading;
+
+namespace PhotoCanvas.Workers
+{
+    public class ImageWorker
+    {
+        #region Fields (3)
+
+        // Private Fields (3) 
+
+        private const int IMAGE_WAIT_TIME = 100;
+        private const int MAX_ATTEMPTS = 5;
+        /// <summary>
+        /// One worker thread serves the whole queue; it ends when the queue is empty and is
+        /// recreated on the next request.
+        /// </summary>
+        private Thread ImageThread;
+        /// <summary>
+        /// Non-generic Queue shared between the caller and the worker thread.
+        /// </summary>
+        private Queue UpdateTasks;
+
+        #endregion Fields
+
+        #region Constructors (1)
+
+        // Public Constructors (1) 
+
+        public ImageWorker()
+        {
+            UpdateTasks = new Queue();
+            ImageThread = new Thread(new ThreadStart(StartWorking));
+        }
+
+        #endregion Constructors
+
+        #region Methods (3)
+
+        // Public Methods (2) 
+
+        public void InitializeImage(Image img, string filename, int decodePixelWidth)
+        {
+            Task task = new Task(img, filename, decodePixelWidth);
+            UpdateTasks.Enqueue(task);
+            // A thread that has already drained the queue is replaced, since a finished thread
+            // cannot be restarted.
+            if (!ImageThread.IsAlive)
+            {
+                ImageThread = new Thread(new ThreadStart(StartWorking));
+                ImageThread.Start();
+            }
+        }
+        public void InitializeImage(Image img, string filename)
+        {
+            Task task = new Task(img, filename);
+            UpdateTasks.Enqueue(task);
+            if (!ImageThread.IsAlive)
+            {
+                ImageThread = new Thread(new ThreadStart(StartWorking));
+                ImageThread.Start();
+            }
+        }
+        // Private Methods (1) 
+
+        private void StartWorking()
+        {
+            while (UpdateTasks.Count > 0)
+            {
+                Task task = (Task)UpdateTasks.Dequeue();
+                Image taskedImage = task.ImageControl;
+                try
+                {
+                    BitmapImage bmi;
+                    // A width of zero or less means full resolution; the two-argument Task sets
+                    // -1.
+                    if (task.DecodePixelWidth > 0)
+                    {
+                        // The bitmap is frozen so it can cross from this worker thread to the
+                        // image's UI thread.
+                        bmi = ImageCreation.GetFrozenImageSource(task.Filename, task.DecodePixelWidth);
+                    }
+                    else
+                    {
+                        bmi = ImageCreation.GetFrozenImageSource(task.Filename);
+                    }
+                    Dispatcher dispatcher = taskedImage.Dispatcher;
+                    // The Image control belongs to its own dispatcher, so only the assignment is
+                    // posted there.
+                    dispatcher.BeginInvoke(new ThreadStart(() =>
+                    {
+                        taskedImage.Source = bmi;
+                    }));
+                }
+                catch
+                {
+                    // A failed load goes back to the end of the queue, up to five extra tries,
+                    // then is dropped silently.
+                    if (task.Attempts < MAX_ATTEMPTS)
+                    {
+                        task.Attempts++;
+                        UpdateTasks.Enqueue(task);
+                    }
+                }
+                // Pause between images, including retries, to throttle decoding.
+                Thread.Sleep(IMAGE_WAIT_TIME);
+            }
+        }
+
+        #endregion Methods
+
+        // Structs (1) 
+
+        private struct Task
+        {
+            public int Attempts;
+
+            public string Filename;
+
+            public Image ImageControl;
+
+            public int DecodePixelWidth;
+
+            #region Constructors (2)
+
+            // Public Constructors (2) 
+
+            public Task(Image imageControl, string filename, int decodePixelWidth)
+            {
+                ImageControl = imageControl;
+                Filename = filename;
+                DecodePixelWidth = decodePixelWidth;
+                Attempts = 0;
+            }
+            public Task(Image imageControl, string filename)
+            {
+                ImageControl = imageControl;
+                Filename = filename;
+                DecodePixelWidth = -1;
+                Attempts = 0;
+            }
+
+            #endregion Constructors
+        }
+    }
+}
