@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Controls;
 using System.Windows.Media;
+using hp.BRANEREX.UI.Controls;
 
 namespace hp.BRANEREX.UI.Toolkit.Controls 
 {
@@ -54,6 +55,12 @@ namespace hp.BRANEREX.UI.Toolkit.Controls
         /// SelectionChanged and then reset to Undefined.
         /// </summary>
         private UserInputType _userInputType = UserInputType.Undefined;
+
+        static DirectManipulationListSelector()
+        {
+            // The default style in Themes/Generic.xaml supplies the ItemHolder part.
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(DirectManipulationListSelector), new FrameworkPropertyMetadata(typeof(DirectManipulationListSelector)));
+        }
 
         public DirectManipulationListSelector()
         {
@@ -297,6 +304,13 @@ namespace hp.BRANEREX.UI.Toolkit.Controls
              remove { RemoveHandler(SelectionChangedEvent, value); }
          }
         
+         // The shell's name for SelectionChanged
+         public event SelectionChangedEventHandler DirectSelectionChanged
+         {
+             add { AddHandler(SelectionChangedEvent, value); }
+             remove { RemoveHandler(SelectionChangedEvent, value); }
+         }
+
         // Provide CLR accessors for the event 
         public event ItemSelectedEventHandler ItemSelected
         {
@@ -318,6 +332,17 @@ namespace hp.BRANEREX.UI.Toolkit.Controls
             IDirectManipulationPanel panel = this.GetTemplateChild("ItemHolder") as IDirectManipulationPanel;
             if (panel == null) return;
             panel.ScrollToTop();
+        }
+
+        /// <summary>
+        /// Ends a drag of the ItemHolder panel, for a release the list itself did not see; with
+        /// stopMovementTracking the per-frame movement check started by the press stops too.
+        /// </summary>
+        public void DetachStackPanelContent(bool stopMovementTracking)
+        {
+            DirectManipulationStackPanel panel = this.GetTemplateChild("ItemHolder") as DirectManipulationStackPanel;
+            if (panel != null) panel.Detach();
+            if (stopMovementTracking) CompositionTarget.Rendering -= this.CompositionTarget_RenderingHandler;
         }
 
         public void ScrollToBottom()

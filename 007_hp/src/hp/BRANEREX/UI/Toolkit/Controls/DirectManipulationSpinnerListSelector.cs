@@ -338,12 +338,15 @@ namespace hp.BRANEREX.UI.Toolkit.Controls
         {
             if (Items.Count > 0 && ItemContainerGenerator.Status == System.Windows.Controls.Primitives.GeneratorStatus.NotStarted)
             {
-                ListBoxItem selected = Items[SelectedIndex] as ListBoxItem;
-                selected.IsSelected = true;
-                SelectedItem = selected.Content;
-                SelectionChangedEventArgs args2 = new SelectionChangedEventArgs(DirectManipulationListSelector.SelectionChangedEvent, selected);
-                args2.Source = this;
-                RaiseEvent(args2);
+                ListBoxItem selected = SelectedIndex >= 0 && SelectedIndex < Items.Count ? Items[SelectedIndex] as ListBoxItem : null;
+                if (selected != null)
+                {
+                    selected.IsSelected = true;
+                    SelectedItem = selected.Content;
+                    SelectionChangedEventArgs args2 = new SelectionChangedEventArgs(SelectionChangedEvent, selected);
+                    args2.Source = this;
+                    RaiseEvent(args2);
+                }
             }
             else
             {
@@ -356,7 +359,7 @@ namespace hp.BRANEREX.UI.Toolkit.Controls
                         {
                             item.IsSelected = true;
                             SelectedItem = item.Content;
-                            SelectionChangedEventArgs args = new SelectionChangedEventArgs(DirectManipulationListSelector.SelectionChangedEvent, SelectedItem);
+                            SelectionChangedEventArgs args = new SelectionChangedEventArgs(SelectionChangedEvent, SelectedItem);
                             args.Source = this;
                             RaiseEvent(args);
                         }
