@@ -16,8 +16,11 @@ using Microsoft.Win32;
 using System.Windows.Controls;
 using System.Windows.Markup;
 using System.Xml;
+using IXVEVO.PelnoRex.Library.SCHelpers;
+using TouchInfo = IXVEVO.PelnoRex.Library.SCHelpers.AppNotifyMessages;
+using TraceInfo = IXVEVO.PelnoRex.Library.TRACE;
 
-namespace SmartCenter
+namespace IXVEVO.PelnoRex.Library
 {
     public class SmartCenter
     {
@@ -33,6 +36,14 @@ namespace SmartCenter
         uint RM_LBUTTONDOWN;
         uint RM_LBUTTONUP;
         uint RM_MOUSEMOVE;
+
+        uint RM_APPATTACHED;
+        uint RM_APPVISUALOFFSCREEN;
+        uint RM_APPVISUALONSCREEN;
+        uint RM_SMARTCENTERHOMEVIEW;
+        uint RM_SMARTCENTERLARGEVIEW;
+        uint RM_TSMINIMIZEDSTATE;
+        uint RM_APPINTERACTIVESTATE;
 
         TouchClass _touchmessage;
         ThemeClass _thememessage;
@@ -126,6 +137,7 @@ namespace SmartCenter
         public event EventHandler<LayoutChangedArgs> LayoutChanged;
         public event EventHandler<ThemeChangedArgs> ThemeChanged;
         public event EventHandler<ThemeChangedArgs> DictionaryChanged;
+        public event EventHandler<AppEventArgs> AppEvent;
 
         /// <summary>
         /// Same as passing ResourceEvents.All to the other constructor.
@@ -191,6 +203,14 @@ namespace SmartCenter
             RM_LBUTTONDOWN = TouchInfo.RegisterWindowMessage("98c417a0-2fef-11dc-a000-001a6b408264");
             RM_LBUTTONUP = TouchInfo.RegisterWindowMessage("98c417a1-2fef-11dc-a000-001a6b408264");
             RM_MOUSEMOVE = TouchInfo.RegisterWindowMessage("98c4179f-2fef-11dc-a000-001a6b408264");
+
+            RM_APPATTACHED = TouchInfo.RegisterWindowMessage(TouchInfo.MessageAppAttached);
+            RM_APPVISUALOFFSCREEN = TouchInfo.RegisterWindowMessage(TouchInfo.MessageAppVisualOffScreen);
+            RM_APPVISUALONSCREEN = TouchInfo.RegisterWindowMessage(TouchInfo.MessageAppVisualOnScreen);
+            RM_SMARTCENTERHOMEVIEW = TouchInfo.RegisterWindowMessage(TouchInfo.MessageSmartCenterHomeView);
+            RM_SMARTCENTERLARGEVIEW = TouchInfo.RegisterWindowMessage(TouchInfo.MessageSmartCenterLargeView);
+            RM_TSMINIMIZEDSTATE = TouchInfo.RegisterWindowMessage(TouchInfo.MessageTsMinimizedState);
+            RM_APPINTERACTIVESTATE = TouchInfo.RegisterWindowMessage(TouchInfo.MessageAppInteractiveState);
 
             _touchmessage = new TouchClass();
             _thememessage = new ThemeClass();
@@ -323,6 +343,10 @@ namespace SmartCenter
                 OnPreTouchEvent(this, new TouchEventArgs(TouchState.Move, wParam, lParam));
                 handled = true;
             }
+            else if (OnPreAppEvent(msg, wParam))
+            {
+                // Host notifications stay unhandled so the app's own hooks see them too.
+            }
             else if (msg == TabletConstants.WM_TABLET_QUERYSYSTEMGESTURESTATUS)
             {
                 // This returns 0x00010000 | 0x1 | 0x200 = 0x00010201. Flicks and press-and-hold
@@ -373,6 +397,63 @@ namespace SmartCenter
             }
 
             return IntPtr.Zero;
+        }
+
+        /// <summary>
+        /// Turns the host's registered notifications into AppEvent; returns false for any other
+        /// message. wParam is nonzero for Selected and Minimized, and holds the large window's
+        /// handle in the large-view notice.
+        /// </summary>
+        private bool OnPreAppEvent(int msg, IntPtr wParam)
+        {
+            uint id = (uint)msg;
+            AppEventArgs e;
+
+            if (id == RM_APPINTERACTIVESTATE)
+            {
+                e = new AppEventArgs(wParam != IntPtr.Zero ? AppInteractiveStates.Selected : AppInteractiveStates.Unselected);
+                e.Notification = AppNotification.PanelState;
+
+                // A selected panel is the Interactive layout; deselecting it goes back to the
+                // size-based layout.
+                if (e.AppInteractiveState == AppInteractiveStates.Selected)
+                {
+                    LayoutChangedArgs layoutchange = new LayoutChangedArgs();
+                    layoutchange.Layout.State = LayoutState.Interactive;
+                    layoutchange.Layout.Valid = true;
+                    _layoutmessage = layoutchange.Layout;
+                    OnLayoutChanged(this, layoutchange);
+                }
+                else
+                {
+                    OnPreLayoutChanged(this, new EventArgs());
+                }
+            }
+            else if (id == RM_TSMINIMIZEDSTATE)
+            {
+                e = new AppEventArgs(wParam != IntPtr.Zero ? TsMinimizeStates.Minimized : TsMinimizeStates.None);
+                e.Notification = AppNotification.MinimizeState;
+            }
+            else if (id == RM_APPVISUALOFFSCREEN)
+                e = new AppEventArgs(AppNotification.SchedulerInvisible);
+            else if (id == RM_APPVISUALONSCREEN)
+                e = new AppEventArgs(AppNotification.SchedulerVisible);
+            else if (id == RM_APPATTACHED)
+                e = new AppEventArgs(AppNotification.LargeWindow);
+            else if (id == RM_SMARTCENTERLARGEVIEW)
+            {
+                e = new AppEventArgs(AppNotification.LargeWindowOnOff);
+                e.LargeMode = true;
+                e.LargeWindow = wParam;
+            }
+            else if (id == RM_SMARTCENTERHOMEVIEW)
+                e = new AppEventArgs(AppNotification.LargeWindowOnOff);
+            else
+                return false;
+
+            if (AppEvent != null)
+                AppEvent(this, e);
+            return true;
         }
 
         private void OnPreTouchEvent(object sender, TouchEventArgs e)

@@ -3,7 +3,7 @@ using System.Diagnostics;
 using System.Windows;
 using System.IO;
 
-namespace SmartCenter
+namespace IXVEVO.PelnoRex.Library
 {
     public static class TRACE
     {
