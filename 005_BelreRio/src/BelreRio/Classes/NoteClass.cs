@@ -38,7 +38,9 @@ namespace BelreRio.Classes
             Stationery,
             Photo,
             All,
-            Others
+            Others,
+            Ink,
+            ToDoList
         }
 
         //To Be Considered In Order
@@ -117,6 +119,7 @@ namespace BelreRio.Classes
         {
             Success = 0,
             Overwrite,
+            ImageAlreadyExists = Overwrite,
             PathNotFound,
             ImageNotSupported,
             ExceptionOccur

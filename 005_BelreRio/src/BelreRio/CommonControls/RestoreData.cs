@@ -65,7 +65,12 @@ namespace BelreRio.CommonControls
         {
             Unset,
             Notes,
-            Calendar
+            Calendar,
+            Images,
+            Videos,
+            Audio,
+            Stationary,
+            NonWatermarkResources
         }
 
         /// <summary>
@@ -95,7 +100,9 @@ namespace BelreRio.CommonControls
         /// <returns>The single instance</returns>
         public static RestoreData GetInstance(fileFilter FileFilter)
         {
-            _fileCreationMode = FileFilter;
+            // Only Notes and Calendar choose the data files; the other values leave the mode as it is
+            if (FileFilter == fileFilter.Notes || FileFilter == fileFilter.Calendar)
+                _fileCreationMode = FileFilter;
             return Instance;
         }
 

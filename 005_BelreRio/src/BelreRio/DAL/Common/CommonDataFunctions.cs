@@ -571,10 +571,6 @@ namespace BelreRio.DAL.Common
         {
             try
             {
-                if (Directory.Exists(strAppPelnoRexDataPath))
-                {
-                    if (Directory.Exists(strXMLPath))
-                    {
                         if (File.Exists(XMLFileName))
                         {
 
@@ -649,16 +645,6 @@ namespace BelreRio.DAL.Common
                         {
                             return null;
                         }
-                    }
-                    else
-                    {
-                        return null;
-                    }
-                }
-                else
-                {
-                    return null;
-                }
             }
             catch (Exception ex)
             {

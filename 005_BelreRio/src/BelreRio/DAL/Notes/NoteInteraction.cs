@@ -480,6 +480,7 @@ namespace BelreRio.DAL.Notes
                                     case "Video": objNote.NoteState = NoteObject.NoteType.Video;
                                         break;
 
+                                    case "Photo":
                                     case "Snap": objNote.NoteState = NoteObject.NoteType.Snap;
                                         break;
 
@@ -1920,6 +1921,7 @@ namespace BelreRio.DAL.Notes
                                     case "Video": objNote.NoteState = NoteObject.NoteType.Video;
                                         break;
 
+                                    case "Photo":
                                     case "Snap": objNote.NoteState = NoteObject.NoteType.Snap;
                                         break;
 

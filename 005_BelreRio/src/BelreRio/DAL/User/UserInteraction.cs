@@ -7,7 +7,6 @@ using System.Windows;
 using BelreRio.DAL.Common;
 using BelreRio.Objects;
 using LorvoVan.Common;
-using LorvoVan.BLL;
 
 namespace BelreRio.DAL.User
 {
