@@ -7,7 +7,7 @@ using System.Windows.Shapes;
 
 using Microsoft.Feeds.Interop;
 using System.IO;
-using SmartCenter;
+using SmartCenter = IXVEVO.PelnoRex.Library;
 using hp.BRANEREX.UI.Toolkit.Controls;
 
 namespace RssCFLExplorer

@@ -8,7 +8,8 @@ using System.Windows.Data;
 using System.Globalization;
 using Microsoft.Feeds.Interop;
 using hp.SmartCenter.Lib;
-using SmartCenter;
+using SmartCenter = IXVEVO.PelnoRex.Library;
+using IXVEVO.PelnoRex.Library.SCHelpers;
 using hp.BRANEREX.UI.Toolkit.Controls;
 using System.Xml;
 using Hp.PelnoRex.SmartletShared;
@@ -119,7 +120,16 @@ namespace RssCFLExplorer
 
         }
 
-        
+        /// <summary>
+        /// Opens the feed store and shows its folders. Setting Source makes it readable at once,
+        /// before the navigation completes.
+        /// </summary>
+        private void InitCFL()
+        {
+            _feedmgr = new FeedsManager();
+            _rootFolder = _feedmgr.RootFolder;
+            LargeViewFrame.Source = new Uri("FolderPage.xaml", UriKind.Relative);
+        }
 
         /// <summary>
         /// Watcher events arrive on a worker thread. Invoke runs the handler on the UI thread,
@@ -159,6 +169,7 @@ namespace RssCFLExplorer
                     //Select Feed
                     //
                     FeedSelected = _Feed;
+                    ItemSelected = null;
                     // Navigating to the page already shown would not rebuild it, so Refresh makes
                     // the page read the new FeedSelected. The match is an exact string comparison
                     // with the relative URI.

@@ -1110,7 +1110,8 @@ namespace MivoNo.UserControls.WPF.Print.Classes
                         // list as well as the selected size.
                         nativePrintSupport.SelectedPageMediaSize = pageMediaSize;
                         nativePrintSupport.SelectedPageMediaSizeName = Conversion.ConvertToPageMediaSizeString(pageMediaSize, new List<PageMediaSize>(nativePrintSupport.NorthAmericaPaperSizes));
-                        break;
+                        // The pages are laid out on the paper, so a new size rebuilds them too.
+                        goto case "IsOrientationLandscape";
                     case "IsOrientationLandscape":
                     case "IsOrientationPortrait":
                     case "IsPrintingSimplex":

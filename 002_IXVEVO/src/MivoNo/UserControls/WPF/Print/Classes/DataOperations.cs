@@ -6,7 +6,6 @@ using System.IO;
 using System.Xml;
 using System.Printing;
 using MivoNo.UserControls.WPF.Print.BusinessObjects;
-using MivoNo.UserControls.WPF.Print.Communications;
 
 namespace MivoNo.UserControls.WPF.Print.Classes
 {

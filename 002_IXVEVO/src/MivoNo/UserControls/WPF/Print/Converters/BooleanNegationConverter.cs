@@ -26,7 +26,7 @@ namespace MivoNo.UserControls.WPF.Print.Converters
 
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            return null;
+            return value is bool ? (object)!(bool)value : null;
         }
         
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

@@ -4,7 +4,7 @@ using System.Windows;
 using System.Windows.Documents;
 using System.Windows.Media;
 using System.Printing;
-using Conversion = MivoNo.UserControls.WPF.Print.Helpers.Conversion;
+using Conversion = MivoNo.UserControls.WPF.Print.Classes.Conversion;
 using System.Windows.Controls;
 using MivoNo.UserControls.WPF.Print.Helpers;
 using MivoNo.UserControls.WPF.Print.BusinessObjects;

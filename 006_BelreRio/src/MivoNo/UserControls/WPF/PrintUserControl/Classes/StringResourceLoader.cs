@@ -29,7 +29,7 @@ namespace MivoNo.UserControls.WPF.PrintUserControl.Classes
             string langCountry = "en-usS";
 
             //local
-            const string galleryxaml = @"\UserControls\WPF\Print\Resources\Localization Strings\{0}.xaml";
+            const string galleryxaml = @"/MivoNo.UserControls.WPF;component/UserControls/WPF/Print/Resources/Localization Strings/{0}.xaml";
 
             const string localxaml = @"res/{0}.xaml";
 
