@@ -900,7 +900,7 @@ namespace PhotoCanvas
         #region UI BottomBar
         private void MapBtn_Click(object sender, RoutedEventArgs e)
         {
-            if (NavMap.Visibility == Visibility.Collapsed)
+            if (NavMap.Visibility != Visibility.Visible)
                 NavMap.Visibility = Visibility.Visible;
             else
                 NavMap.Visibility = Visibility.Collapsed;
@@ -1761,6 +1761,7 @@ namespace PhotoCanvas
                     data.Filename = fname;
                     data.Tags = DatabaseUpdateWorker.DBGetAssociatedTags(fname);
                     data.Z = PicBoard.MaxZIndex;
+                    data.Scale = 1;
 
                     image.InitializeFromData(data);
                 }

@@ -286,6 +286,7 @@ namespace IXVEVO.Visuals
             // Old images are released before the stored paths are loaded again; if ImagePaths is
             // null, InitializePhotos throws on its worker thread.
             DisposeOfImages();
+            ImagePaths = fullData.ImagePaths;
             InitializePhotos(fullData.ImagePaths);
         }
         private static void SetupRectFromData(Border element, 

@@ -5,7 +5,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Threading;
 using PhotoCanvas.Workers;
-using hp.BRANEREX.UI.Controls;
 using System.Windows.Threading;
 
 namespace IXVEVO.Visuals
