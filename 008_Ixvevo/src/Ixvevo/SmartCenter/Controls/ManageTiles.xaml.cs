@@ -13,7 +13,7 @@ using System.Windows.Input;
 using hp.SmartCenter;
 using hp.SmartCenter.AmsConfig;
 using hp.SmartCenter.AmsRuntime;
-using Ixvevo.PelnoRex.UI.Controls;
+using hp.BRANEREX.UI.Toolkit.Controls;
 
 namespace Ixvevo.SmartCenter.Controls
 {
@@ -139,14 +139,12 @@ namespace Ixvevo.SmartCenter.Controls
     /// </summary>
     private void PersonalizeUiControlUnloaded(object sender, RoutedEventArgs e)
     {
-      IsVisibleChanged -= ManageTiles_IsVisibleChanged;
-
       PersonalizeListItemSelector.DirectSelectionChanged -= PersonalizeListItemSelector_SelectionChanged;
 
       // A new delegate to the same method on the same instance compares equal, so this removes the
       // handler added in ManageTiles_Loaded.
       RemoveHandler(ToggleButton.CheckedEvent, new RoutedEventHandler(RadioButtonColor_Checked));
-      RemoveHandler(Ixvevo.PelnoRex.UI.Controls.ColorPicker.ColorChangedEvent, new RoutedEventHandler(CpColorChanged));
+      RemoveHandler(ColorPicker.ColorChangedEvent, new RoutedEventHandler(CpColorChanged));
 
       TileDetailControlUI.ButtonChange.Click -= ButtonChange_Click;
       TileDetailControlUI.ButtonDelete.Click -= ButtonDelete_Click;
@@ -224,7 +222,7 @@ namespace Ixvevo.SmartCenter.Controls
       PersonalizeListItemSelector.DirectSelectionChanged += PersonalizeListItemSelector_SelectionChanged;
 
       AddHandler(ToggleButton.CheckedEvent, new RoutedEventHandler(RadioButtonColor_Checked));
-      AddHandler(Ixvevo.PelnoRex.UI.Controls.ColorPicker.ColorChangedEvent, new RoutedEventHandler(CpColorChanged));
+      AddHandler(ColorPicker.ColorChangedEvent, new RoutedEventHandler(CpColorChanged));
 
       TileDetailControlUI.ButtonChange.Click += ButtonChange_Click;
       TileDetailControlUI.ButtonDelete.Click += ButtonDelete_Click;
@@ -553,6 +551,13 @@ namespace Ixvevo.SmartCenter.Controls
 
     private void RebuildListItemsSource()
     {
+      // Buffered colours belong to the tile at _previousSelectedIndex in the current list. Write
+      // them back and forget the index, as the rebuilt list may hold another tile there.
+      if (PersonalizeListItemSelector.HasItems)
+      {
+        PostFinalChanges();
+        _previousSelectedIndex = -1;
+      }
       // Builds a new collection sorted by display name each time. It holds the same
       // HostedApplicationInfo objects as HostedAppColl, so IndexOf on an object kept from before
       // the rebuild still finds the tile.

@@ -14,19 +14,7 @@ namespace Ixvevo.SmartCenter.Controls {
     
     
     [System.CodeDom.Compiler.GeneratedCodeAttribute("PresentationBuildTasks", "4.0.0.0")]
-    public class Preferences : System.Windows.Controls.UserControl, System.Windows.Markup.IComponentConnector {
-        
-        internal System.Windows.Controls.ContentControl PreferencesUI;
-        
-        internal System.Windows.Controls.CheckBox CheckBoxMagicMenuOnFirstClick;
-        
-        internal System.Windows.Controls.TextBlock TextBlockSmartletAlertsEnabled;
-        
-        internal System.Windows.Controls.CheckBox CheckBoxSmartletAlertsEnabled;
-        
-        internal System.Windows.Controls.Button ButtonDefaults;
-        
-        private bool _contentLoaded;
+    public partial class Preferences : System.Windows.Controls.UserControl {
         
         private hp.SmartCenter.Properties.Settings _settings = hp.SmartCenter.Properties.Settings.Default;
         
@@ -76,45 +64,6 @@ namespace Ixvevo.SmartCenter.Controls {
             }
         
             return oldValue;
-        }
-        
-        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        public void InitializeComponent() {
-            if (_contentLoaded) {
-                return;
-            }
-            _contentLoaded = true;
-            System.Uri resourceLocater = new System.Uri("/SmartCenter;component/personalizeuicontrols/preferences.xaml", System.UriKind.Relative);
-            
-            #line 1 "..\..\personalizeuicontrols\Preferences.xaml"
-            System.Windows.Application.LoadComponent(this, resourceLocater);
-            
-            #line default
-            #line hidden
-        }
-        
-        [System.Diagnostics.DebuggerNonUserCodeAttribute(), 
-         System.ComponentModel.EditorBrowsableAttribute(System.ComponentModel.EditorBrowsableState.Never)]
-        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target) {
-            switch (connectionId)
-            {
-            case 1:
-            this.PreferencesUI = ((System.Windows.Controls.ContentControl)(target));
-            return;
-            case 2:
-            this.CheckBoxMagicMenuOnFirstClick = ((System.Windows.Controls.CheckBox)(target));
-            return;
-            case 3:
-            this.TextBlockSmartletAlertsEnabled = ((System.Windows.Controls.TextBlock)(target));
-            return;
-            case 4:
-            this.CheckBoxSmartletAlertsEnabled = ((System.Windows.Controls.CheckBox)(target));
-            return;
-            case 5:
-            this.ButtonDefaults = ((System.Windows.Controls.Button)(target));
-            return;
-            }
-            this._contentLoaded = true;
         }
     }
 }

@@ -1,0 +1,71 @@
+namespace hp.SmartCenter
+{
+    using System.ComponentModel;
+    using System.Windows;
+    using hp.SmartCenter.AmsRuntime;
+
+    /// <summary>
+    /// The shell's main window: the tiles, which start their programs, and the personalize view,
+    /// created the first time it is opened.
+    /// </summary>
+    public partial class ControlWindow : Window
+    {
+        private PersonalizeContainer _personalizeContainer;
+
+        public ControlWindow()
+        {
+            AmsRuntimeMgr = new AmsRuntimeMgr();
+            InitializeComponent();
+            TileList.ItemsSource = AmsRuntimeMgr.HostedAppColl;
+            Closing += ControlWindow_Closing;
+        }
+
+        public AmsRuntimeMgr AmsRuntimeMgr { get; private set; }
+
+        private void Tile_Click(object sender, RoutedEventArgs e)
+        {
+            ((HostedApplicationInfo)((FrameworkElement)sender).DataContext).Launch();
+        }
+
+        /// <summary>
+        /// The wait indicator runs until ManageTiles or Preferences becomes visible and stops it.
+        /// The view is created the first time and put back into LazyLoadedPersonalizeContainer on
+        /// each later opening, so it is loaded again.
+        /// </summary>
+        private void ButtonPersonalize_Click(object sender, RoutedEventArgs e)
+        {
+            WaitIndicatorElement.StartAnimation();
+            if (_personalizeContainer == null)
+            {
+                _personalizeContainer = new PersonalizeContainer();
+            }
+            else
+            {
+                // PersonalizeUiControl_Exit cleared the list when the view was last closed.
+                _personalizeContainer.ManageTilesUI.InitializeData();
+            }
+            LazyLoadedPersonalizeContainer.Content = _personalizeContainer;
+            LazyLoadedPersonalizeContainer.Visibility = Visibility.Visible;
+        }
+
+        /// <summary>
+        /// Writes back the pending tile changes, takes the personalize view out (which unloads it)
+        /// and saves the store.
+        /// </summary>
+        public void ClosePersonalizeContainer()
+        {
+            if (LazyLoadedPersonalizeContainer.Content != null)
+            {
+                _personalizeContainer.ManageTilesUI.PersonalizeUiControl_Exit();
+                LazyLoadedPersonalizeContainer.Content = null;
+                LazyLoadedPersonalizeContainer.Visibility = Visibility.Collapsed;
+            }
+            AmsRuntimeMgr.StoreManager.Save();
+        }
+
+        private void ControlWindow_Closing(object sender, CancelEventArgs e)
+        {
+            ClosePersonalizeContainer();
+        }
+    }
+}

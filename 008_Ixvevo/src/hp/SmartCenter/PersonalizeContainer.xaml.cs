@@ -1,0 +1,33 @@
+namespace hp.SmartCenter
+{
+    using System.Windows;
+    using System.Windows.Controls;
+
+    /// <summary>
+    /// The personalize view: the tiles page (ManageTiles), the preferences page and the Done button.
+    /// </summary>
+    public partial class PersonalizeContainer : UserControl
+    {
+        public PersonalizeContainer()
+        {
+            InitializeComponent();
+        }
+
+        private void ButtonTiles_Click(object sender, RoutedEventArgs e)
+        {
+            PreferencesControl.Visibility = Visibility.Collapsed;
+            ManageTilesUI.Visibility = Visibility.Visible;
+        }
+
+        private void ButtonPreferences_Click(object sender, RoutedEventArgs e)
+        {
+            ManageTilesUI.Visibility = Visibility.Collapsed;
+            PreferencesControl.Visibility = Visibility.Visible;
+        }
+
+        private void ButtonDone_Click(object sender, RoutedEventArgs e)
+        {
+            ((ControlWindow)Application.Current.MainWindow).ClosePersonalizeContainer();
+        }
+    }
+}
