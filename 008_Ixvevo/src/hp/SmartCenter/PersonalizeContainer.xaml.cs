@@ -11,6 +11,8 @@ namespace hp.SmartCenter
         public PersonalizeContainer()
         {
             InitializeComponent();
+            // Done is disabled while a tile dialog covers the tiles page (ManageTiles reads this).
+            ManageTilesUI.RectangleCover.IsVisibleChanged += (sender, e) => GridDoneButton.IsEnabled = !(bool)e.NewValue;
         }
 
         private void ButtonTiles_Click(object sender, RoutedEventArgs e)
