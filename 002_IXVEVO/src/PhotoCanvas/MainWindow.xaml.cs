@@ -1433,6 +1433,12 @@ namespace PhotoCanvas
                         UnVirtualize();
                     TouchUI.Visibility = System.Windows.Visibility.Collapsed;
                     break;
+                // The host's size states change no visibility; the shown and hidden states come
+                // from AppEvent.
+                case LayoutState.Small:
+                case LayoutState.Medium:
+                case LayoutState.Large:
+                    return;
                 // Any unlisted state virtualizes both the selectors and the images.
                 default:
                     KillEditorProcess();
@@ -1526,7 +1532,7 @@ namespace PhotoCanvas
         {
             for (int i = 0; i < AppGrid.Children.Count; i++)
             {
-                if (((FrameworkElement)AppGrid.Children[i]).Name.Contains("tag--"))
+                if (((FrameworkElement)AppGrid.Children[i]).Name.StartsWith("tag"))
                 {
                     AppGrid.Children.RemoveAt(i);
                     i--;
