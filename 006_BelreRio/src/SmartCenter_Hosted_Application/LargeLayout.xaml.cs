@@ -17,7 +17,6 @@ using LorvoVan;
 using LorvoVan.Common;
 using System.Windows.Media;
 using System.Windows.Threading;
-using BelreRio.Lib;
 
 namespace SmartCenter_Hosted_Application
 {
@@ -598,6 +597,7 @@ namespace SmartCenter_Hosted_Application
                     MainNavigationButtons.Click += new RoutedEventHandler(MainNavigationButtons_Click);
                     uc_Corkboard.OpenEditControl += new Corkboard.openEdit(uc_Corkboard_OpenEditControl);
                     uc_Corkboard.getListForSmartlet += new Corkboard.GetListForSmartlet(uc_Corkboard_getListForSmartlet);
+                    uc_Corkboard.OpenInEditMode += new Corkboard.openInEditMode(uc_Corkboard_OpenInEditMode);
                     uc_EditNote.RefreshCorkboard += new Note.refreshCorkboard(uc_EditNote_RefreshCorkboard);
                     uc_AudioNote.OpenEditNote += new AudioNote.openEditNote(uc_AudioNote_OpenEditNote);
                     uc_Corkboard.CrumpleComplete += new Corkboard.crumpleComplete(uc_Corkboard_CrumpleComplete);
@@ -668,6 +668,7 @@ namespace SmartCenter_Hosted_Application
 
                     MainNavigationButtons.Click -= new RoutedEventHandler(MainNavigationButtons_Click);
                     uc_Corkboard.OpenEditControl -= new Corkboard.openEdit(uc_Corkboard_OpenEditControl);
+                    uc_Corkboard.OpenInEditMode -= new Corkboard.openInEditMode(uc_Corkboard_OpenInEditMode);
                     uc_EditNote.RefreshCorkboard -= new Note.refreshCorkboard(uc_EditNote_RefreshCorkboard);
                     uc_AudioNote.OpenEditNote -= new AudioNote.openEditNote(uc_AudioNote_OpenEditNote);
                     uc_Corkboard.CrumpleComplete -= new Corkboard.crumpleComplete(uc_Corkboard_CrumpleComplete);
@@ -1215,12 +1216,13 @@ namespace SmartCenter_Hosted_Application
         }
 
         /// <summary>
-        /// Stores the grid item that the Edit, Share and Print buttons act on.
+        /// Stores the grid item that the Edit, Share and Print buttons act on, and shows them.
         /// </summary>
         void uc_Corkboard_OpenInEditMode(object Control)
         {
             objCorkbordObject = Control;
             LowerNavigation.IsEnabled = true;
+            LowerNavigation.Visibility = Visibility.Visible;
         }
 
         #endregion
@@ -1398,6 +1400,8 @@ namespace SmartCenter_Hosted_Application
                     Grid.SetRow(uc_Email, 0);
                     Grid.SetRowSpan(uc_Email, 2);
                     uc_Email.Visibility = Visibility.Hidden;
+                    uc_Email.EmailClosed += new EmailControl.closeEmailControl(uc_Email_EmailClosed);
+                    uc_Email.EmailCanceled += new EmailControl.cancelEmailControl(uc_Email_EmailCanceled);
                 }
 
                 // The text is built as "<SC_Version> <assembly version>; <SC_tblCopyright>". A

@@ -9,7 +9,6 @@ using System.Windows.Media;
 using BelreRio.Classes;
 using BelreRio.Objects;
 using System.Threading;
-using BelreRio.Common;
 using LorvoVan.Common;
 using BelreRio.Controls;
 using BelreRio.DAL.Common;

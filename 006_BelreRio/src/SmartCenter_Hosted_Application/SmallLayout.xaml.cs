@@ -6,13 +6,11 @@ using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Resources;
 using BelreRio.Classes;
-using BelreRio.Common;
 using BelreRio.Controls;
 using BelreRio.DAL.Common;
 using BelreRio.Objects;
 using ExceptionLogger = LorvoVan.Common.ExceptionLogger;
 
-using HP.Smartlets.SmartCenterPC.Common;
 
 using ControlImage;
 using System.Windows.Threading;

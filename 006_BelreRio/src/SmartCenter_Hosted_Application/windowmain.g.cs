@@ -78,6 +78,7 @@ namespace SmartCenter_Hosted_Application {
         /// </summary>
         public WindowMain() {
             try {
+                InitializeComponent();
                 BelreRio.CommonControls.Common.IsSmartletCapable = IXVEVO.PelnoRex.Library.SCHelpers.SmartCenterVersionSupport.IsSmartletCapable;
                 if (BelreRio.CommonControls.Common.IsSmartletCapable)
                 {
@@ -91,7 +92,7 @@ namespace SmartCenter_Hosted_Application {
 
                 RM_INTERACTIVEVIEWOFFSCREEN = RegisterWindowMessage(registerwindowmessage_wm_interactiveViewOffScreen);
                 CheckApplicationInstances();
-                TheSmartCenter = new IXVEVO.PelnoRex.Library.SmartCenter(this, IXVEVO.PelnoRex.Library.SCHelpers.ResourceEvents.LayoutChange | IXVEVO.PelnoRex.Library.SCHelpers.ResourceEvents.ThemeChanged);
+                TheSmartCenter = new IXVEVO.PelnoRex.Library.SmartCenter(this, IXVEVO.PelnoRex.Library.SmartCenter.ResourceEvents.Layout | IXVEVO.PelnoRex.Library.SmartCenter.ResourceEvents.Theme);
                 SmartCenterSupport.LayoutChanged += new EventHandler<IXVEVO.PelnoRex.Library.SCHelpers.LayoutChangedArgs>(SmartCenterSupport_LayoutChanged);
                 SmartCenterSupport.DictionaryChanged += new EventHandler<IXVEVO.PelnoRex.Library.SCHelpers.ThemeChangedArgs>(SmartCenterSupport_DictionaryChanged);
                 TheSmartCenter.TouchEvent += new EventHandler<IXVEVO.PelnoRex.Library.SCHelpers.TouchEventArgs>(TheSmartCenter_TouchEvent);
@@ -263,6 +264,8 @@ namespace SmartCenter_Hosted_Application {
                     largeLayout.Visibility = Visibility.Hidden;
                     largeLayout.HideVideoWindow();
                     smallLayout.UpdateNotesAge();
+                    smallLayout.Visibility = Visibility.Visible;
+                    mediumLayout.Visibility = Visibility.Hidden;
                 }
                 else if (e.Layout.State == IXVEVO.PelnoRex.Library.SCHelpers.LayoutState.Medium)
                 {
@@ -271,6 +274,8 @@ namespace SmartCenter_Hosted_Application {
                     largeLayout.Visibility = Visibility.Hidden;
                     largeLayout.HideVideoWindow();
                     mediumLayout.UpdateNotesAge();
+                    smallLayout.Visibility = Visibility.Hidden;
+                    mediumLayout.Visibility = Visibility.Visible;
                 }
                 else if (e.Layout.State == IXVEVO.PelnoRex.Library.SCHelpers.LayoutState.Interactive)
                 {
@@ -279,6 +284,8 @@ namespace SmartCenter_Hosted_Application {
                     largeLayout.Visibility = Visibility.Visible;
                     largeLayout.SetSettingsButtonMargin();
                     interactiveLayout.Visibility = Visibility.Hidden;
+                    smallLayout.Visibility = Visibility.Hidden;
+                    mediumLayout.Visibility = Visibility.Hidden;
                 }
                 else if (e.Layout.State == IXVEVO.PelnoRex.Library.SCHelpers.LayoutState.Large)
                 {
@@ -288,6 +295,8 @@ namespace SmartCenter_Hosted_Application {
                     largeLayout.UpdateNotesAge();
                     largeLayout.RefreshSettingsScreen();
                     largeLayout.SetSettingsButtonMargin();
+                    smallLayout.Visibility = Visibility.Hidden;
+                    mediumLayout.Visibility = Visibility.Hidden;
                 }
                 else
                     largeLayout.HideVideoWindow();
@@ -844,7 +853,7 @@ namespace SmartCenter_Hosted_Application {
                     MultiTouch.IsMultiTouchOn = true;
                     if (((!MultiTouch.IsMultiTouchOnTwoControls) || (MultiTouch.FirstTouchedControl == MultiTouch.SecondTouchedControl)) &&
                         (MultiTouch.FirstTouchedControl != null && !(MultiTouch.FirstTouchedControl is BelreRio.Controls.Corkboard)) &&
-                        (MultiTouch.CurrentGesture == MultiTouch.TouchGesture.None || MultiTouch.CurrentGesture == MultiTouch.TouchGesture.Scaling || MultiTouch.CurrentGesture == MultiTouch.TouchGesture.PanningWithScaling) &&
+                        (MultiTouch.CurrentGesture == MultiTouch.TouchGesture.Idle || MultiTouch.CurrentGesture == MultiTouch.TouchGesture.Scaling || MultiTouch.CurrentGesture == MultiTouch.TouchGesture.PanningWithScaling) &&
                         (Math.Abs(NewDist - objMultiTouch.PrevScaleDist) > 2.0))
                     {
                         if (!(MultiTouch.FirstTouchedControl is BelreRio.Controls.Corkboard))
@@ -877,11 +886,11 @@ namespace SmartCenter_Hosted_Application {
                     }
                     else if (((MultiTouch.FirstTouchedControl is ControlImage.ControlStructure || MultiTouch.FirstTouchedControl is BelreRio.Controls.ToDoList) && (MultiTouch.SecondTouchedControl is ControlImage.ControlStructure || MultiTouch.SecondTouchedControl is BelreRio.Controls.ToDoList))
                              && (MultiTouch.FirstTouchedControl != MultiTouch.SecondTouchedControl)
-                             && (MultiTouch.CurrentGesture == MultiTouch.TouchGesture.None || MultiTouch.CurrentGesture == MultiTouch.TouchGesture.Scaling) &&
+                             && (MultiTouch.CurrentGesture == MultiTouch.TouchGesture.Idle || MultiTouch.CurrentGesture == MultiTouch.TouchGesture.Scaling) &&
                              (Math.Abs(NewDist - objMultiTouch.PrevScaleDist) > 1.0)
                              ||
                             ((MultiTouch.FirstTouchedControl is BelreRio.Controls.Corkboard)
-                             && (MultiTouch.CurrentGesture == MultiTouch.TouchGesture.None || MultiTouch.CurrentGesture == MultiTouch.TouchGesture.Panning)))
+                             && (MultiTouch.CurrentGesture == MultiTouch.TouchGesture.Idle || MultiTouch.CurrentGesture == MultiTouch.TouchGesture.Panning)))
                     {
                         if (MultiTouch.FirstTouchedControl is BelreRio.Controls.Corkboard)
                         {

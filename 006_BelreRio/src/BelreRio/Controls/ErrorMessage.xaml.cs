@@ -3,34 +3,20 @@ namespace BelreRio.Controls
     using BelreRio.CommonControls;
     using System;
     using System.CodeDom.Compiler;
-    using System.ComponentModel;
-    using System.Diagnostics;
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Controls.Primitives;
     using System.Windows.Ink;
     using System.Windows.Input;
-    using System.Windows.Markup;
     using System.Windows.Media.Animation;
     using LorvoVan.Common;
 
     [GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-    public class ErrorMessage : UserControl, IComponentConnector
+    public partial class ErrorMessage : UserControl
     {
         private object objSender;
         private YesClicked yesClickedHandler;
         private NoClicked noClickedHandler;
-        internal Grid LayoutRoot;
-        internal Grid grdMainContainer;
-        internal StackPanel spnlMain;
-        internal Grid EventUpdateDelete;
-        internal TextBlock txtMessage;
-        internal TextBlock txtMessageSmall;
-        internal Grid grdBottomButton;
-        internal Button btnOk;
-        internal Button btnNo;
-        internal Button btnYes;
-        private bool _contentLoaded;
 
         public event YesClicked Yes_Clicked
         {
@@ -368,59 +354,6 @@ namespace BelreRio.Controls
             else
             {
                 return false;
-            }
-        }
-
-        [DebuggerNonUserCode]
-        public void InitializeComponent()
-        {
-            if (this._contentLoaded)
-            {
-                return;
-            }
-            this._contentLoaded = true;
-            System.Uri resourceLocator = new System.Uri("/IxneTec;component/errormessage.xaml", System.UriKind.Relative);
-            System.Windows.Application.LoadComponent(this, resourceLocator);
-        }
-
-        [DebuggerNonUserCode, EditorBrowsable(EditorBrowsableState.Never)]
-        void System.Windows.Markup.IComponentConnector.Connect(int connectionId, object target)
-        {
-            switch (connectionId)
-            {
-                case 1:
-                    this.LayoutRoot = (System.Windows.Controls.Grid)target;
-                    break;
-                case 2:
-                    this.grdMainContainer = (System.Windows.Controls.Grid)target;
-                    break;
-                case 3:
-                    this.spnlMain = (System.Windows.Controls.StackPanel)target;
-                    break;
-                case 4:
-                    this.EventUpdateDelete = (System.Windows.Controls.Grid)target;
-                    break;
-                case 5:
-                    this.txtMessage = (System.Windows.Controls.TextBlock)target;
-                    break;
-                case 6:
-                    this.txtMessageSmall = (System.Windows.Controls.TextBlock)target;
-                    break;
-                case 7:
-                    this.grdBottomButton = (System.Windows.Controls.Grid)target;
-                    break;
-                case 8:
-                    this.btnOk = (System.Windows.Controls.Button)target;
-                    break;
-                case 9:
-                    this.btnNo = (System.Windows.Controls.Button)target;
-                    break;
-                case 10:
-                    this.btnYes = (System.Windows.Controls.Button)target;
-                    break;
-                default:
-                    this._contentLoaded = true;
-                    break;
             }
         }
 

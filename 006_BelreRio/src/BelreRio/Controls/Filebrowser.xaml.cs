@@ -14,12 +14,11 @@ using System.Windows.Media.Animation;
 using System.Windows.Controls.Primitives;
 using BelreRio.CommonControls;
 using LorvoVan.Common;
-using Microsoft.SDK.Samples.VistaBridge.Library;
 using Windows7.DesktopIntegration;
 using DirectShowLib;
 using DexterLib;
 using System.Runtime.InteropServices;
-using hp.BRANEREX.UI.Controls;
+using hp.BRANEREX.UI.Toolkit.Controls;
 
 namespace BelreRio.Controls
 {
@@ -933,7 +932,7 @@ namespace BelreRio.Controls
         /// </summary>
         /// <param name="sender"></param>
         /// <param name="e"></param>
-        private void lbxPictures_SelectionChanged(object sender, hp.BRANEREX.UI.Controls.SelectionChangedEventArgs e)
+        private void lbxPictures_SelectionChanged(object sender, hp.BRANEREX.UI.Toolkit.Controls.SelectionChangedEventArgs e)
         {
             if (Common.IsBackgroundPhotoFileLoaded || Common.IsPhotoFileLoaded)
             {

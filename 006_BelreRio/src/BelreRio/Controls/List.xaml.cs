@@ -21,7 +21,6 @@ namespace BelreRio.Controls
     using BelreRio.Classes;
     using SendEmail = BelreRio.Classes.SendMail;
     using BelreRio.Objects;
-    using LorvoVan.Objects;
     using BelreRio.CommonControls;
     using BelreRio.DAL.Common;
     using LorvoVan.Common;

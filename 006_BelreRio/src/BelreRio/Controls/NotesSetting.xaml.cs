@@ -17,7 +17,6 @@ using BelreRio.CommonControls;
 using BelreRio.Objects;
 
 using LorvoVan.Common;
-using LorvoVan.BLL;
 namespace BelreRio.Controls
 {
     /// <summary>

@@ -7,7 +7,6 @@ namespace BelreRio.Controls
     using System.Windows.Ink;
     using System.Windows.Media;
     using BelreRio.CommonControls;
-    using BelreRio.Controls.Properties;
     using BelreRio.DAL.Common;
     using BelreRio.Objects;
 

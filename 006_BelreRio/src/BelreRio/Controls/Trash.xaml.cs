@@ -8,12 +8,10 @@ using BelreRio.Classes;
 using BelreRio.Objects;
 using ControlImage;
 using BelreRio.DAL.Common;
-using BelreRio.SmartLet.Core.SmartLetHelpers;
 using LorvoVan.Common;
 using System.Windows.Threading;
 using System.Windows.Interop;
 using System.Windows.Media.Animation;
-using IXVEVO.PelnoRex.InfoviewWindow;
 using System.Windows.Controls.Primitives;  
 #endregion
 
