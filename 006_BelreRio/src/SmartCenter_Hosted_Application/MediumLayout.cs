@@ -385,11 +385,12 @@ namespace SmartCenter_Hosted_Application
 
                             // The loop runs down to index 0, so the text ends up showing the age
                             // of item 0, the one drawn on top.
-                            tblNoteTime.Text = CommonDataFunctions.GetObjectCreatedDuration(lstMvd[i]);
+                            tblNoteTime.Text = CommonDataFunctions.GetObjectCreatedDuration(lstMvd[i].Content);
 
                         }
 
                         grdEventNumber.Visibility = Visibility.Visible;
+                        tblNoteTime.Visibility = Visibility.Visible;
 
                         int iCount = objnote.GetNotesCountForLastDay() + objtodo.GetListsCountForLastDay();
 

@@ -213,6 +213,8 @@ namespace SmartCenter_Hosted_Application {
                     isMouseMoveOn = false;
                     objTouchClass = new IXVEVO.PelnoRex.Library.SCHelpers.TouchClass();
                     objTouchClass.State = IXVEVO.PelnoRex.Library.SCHelpers.TouchState.Up;
+                    objTouchClass.FirstPoint = Touch1;
+                    objTouchClass.SecondPoint = Touch2;
                     objTouchClass.Valid = true;
                     doMultiTouch(objTouchClass);
                 }

@@ -317,6 +317,9 @@ namespace BelreRio.Controls
         {
             ListBoxItem item = new ListBoxItem();
             item.DataContext = control;
+            // Off the canvas the item has no parent to fetch its style from; Trash.AddToTrash
+            // reads its template when the item is dropped on the trash in magnet mode.
+            control.Style = (Style)FindResource(typeof(ControlStructure));
             item.Style = IsMagnetChecked ? MagnetItemsStyle : ItemsStyle;
             lstGridDisplay.Items.Add(item);
         }
