@@ -1054,6 +1054,8 @@ namespace SmartCenter_Hosted_Application
                         ControlImage.ControlStructure Control = (ControlImage.ControlStructure)objCorkbordObject;
                         if (Control.ObjectInstance is NoteObject && uc_EditNote != null)
                         {
+                            // Printing lays out the editor's note, so the selected note is opened in it first.
+                            uc_EditNote.Open((NoteObject)Control.ObjectInstance);
                             InkNote objInkNote = new InkNote(Control.ObjectInstance as NoteObject);
                             uc_EditNote.ShowPrintControl(objInkNote);
                         }
@@ -1144,6 +1146,8 @@ namespace SmartCenter_Hosted_Application
                         ControlImage.ControlStructure Control = (ControlImage.ControlStructure)objCorkbordObject;
                         if (Control.ObjectInstance is NoteObject && uc_EditNote != null)
                         {
+                            // The mail is built from the editor's note, so the selected note is opened in it first.
+                            uc_EditNote.Open((NoteObject)Control.ObjectInstance);
                             uc_EditNote.uc_PenSettings.LoadEmailSettings(true);
                         }
                         else if (Control.ObjectInstance is ToDoListObject && uc_EditList != null)
