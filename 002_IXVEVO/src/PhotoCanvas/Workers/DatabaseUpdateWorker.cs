@@ -36,15 +36,21 @@ namespace PhotoCanvas.Workers
         public event RoutedEventHandler DatabaseChanged;
 
         private readonly string Root;
-        private FileSystemWatcher Watcher;
-        private Timer RescanTimer;
-        private readonly object ScanLock = new object();
+        /// <summary>
+        /// One watcher serves every worker, so a worker made later (after a session switch) adds
+        /// a scan of its own but no second watcher; rescans raise the first worker's event.
+        /// </summary>
+        private static FileSystemWatcher Watcher;
+        private static Timer RescanTimer;
+        private static readonly object ScanLock = new object();
 
         public DatabaseUpdateWorker()
         {
             Root = Environment.GetFolderPath(Environment.SpecialFolder.MyPictures);
-            RescanTimer = new Timer(delegate { Scan(); });
             new Thread(Scan) { IsBackground = true }.Start();
+            if (Watcher != null)
+                return;
+            RescanTimer = new Timer(delegate { Scan(); });
             try
             {
                 Watcher = new FileSystemWatcher(Root);
