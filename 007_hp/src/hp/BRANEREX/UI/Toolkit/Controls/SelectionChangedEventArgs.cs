@@ -7,19 +7,11 @@ namespace hp.BRANEREX.UI.Toolkit.Controls
     /// Base of the selectors' SelectionChanged arguments; the shell's tile list takes it under
     /// this name through DirectManipulationListSelector.DirectSelectionChanged.
     /// </summary>
-    public class DirectSelectionChangedEventArgs : RoutedEventArgs
+    public class DirectSelectionChangedEventArgs : ItemSelectedEventArgs
     {
-        private object _selectedItem;
-
-        public object SelectedItem
-        {
-            get { return this._selectedItem; }
-        }
-
         public DirectSelectionChangedEventArgs(RoutedEvent id, object selectedItem)
+            : base(id, selectedItem)
         {
-            this.RoutedEvent = id;
-            this._selectedItem = selectedItem;
         }
     }
 
