@@ -49,8 +49,8 @@ namespace hp.SmartCenter
         }
 
         /// <summary>
-        /// Writes back the pending tile changes, takes the personalize view out (which unloads it)
-        /// and saves the store.
+        /// When the personalize view is open (the only place the store is changed), writes back the
+        /// pending tile changes, takes the view out (which unloads it) and saves the store.
         /// </summary>
         public void ClosePersonalizeContainer()
         {
@@ -59,8 +59,8 @@ namespace hp.SmartCenter
                 _personalizeContainer.ManageTilesUI.PersonalizeUiControl_Exit();
                 LazyLoadedPersonalizeContainer.Content = null;
                 LazyLoadedPersonalizeContainer.Visibility = Visibility.Collapsed;
+                AmsRuntimeMgr.StoreManager.Save();
             }
-            AmsRuntimeMgr.StoreManager.Save();
         }
 
         private void ControlWindow_Closing(object sender, CancelEventArgs e)

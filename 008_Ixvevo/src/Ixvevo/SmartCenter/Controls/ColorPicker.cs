@@ -42,9 +42,8 @@ namespace Ixvevo.SmartCenter.Controls
 
         public void Clear()
         {
-            _showingCurrentColor = true;
+            // Emptying the list leaves no selected Rectangle, which OnSelectionChanged ignores.
             Items.Clear();
-            _showingCurrentColor = false;
         }
 
         protected override void OnSelectionChanged(SelectionChangedEventArgs e)
