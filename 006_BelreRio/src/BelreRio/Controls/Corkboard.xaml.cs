@@ -161,7 +161,7 @@ namespace BelreRio.Controls
                     {
                         foreach (NoteObject note in notes)
                         {
-                            items.Add(CreateNoteControl(note));
+                            items.Add(CreateItemFor(note, null));
                         }
                     }
                 }
@@ -172,9 +172,13 @@ namespace BelreRio.Controls
                     {
                         foreach (ToDoListObject list in lists)
                         {
-                            items.Add(CreateListControl(list));
+                            items.Add(CreateItemFor(list, null));
                         }
                     }
+                }
+                foreach (ControlStructure item in items)
+                {
+                    FillImage(item);
                 }
 
                 if (View == CorkBoardView.CanvasView)
@@ -201,29 +205,6 @@ namespace BelreRio.Controls
             {
                 ExceptionLogger.AppendToLog(ex);
             }
-        }
-
-        private ControlStructure CreateNoteControl(NoteObject note)
-        {
-            ControlStructure control = new ControlStructure();
-            control.ObjectInstance = note;
-            control.ID = note.NoteID;
-            control.IsSmartLetExists = note.IsSmartLetExists;
-            control.CreatedDurationText = CommonDataFunctions.GetObjectCreatedDurationOnCorkboard(note);
-            FillImage(control);
-            return control;
-        }
-
-        private ControlStructure CreateListControl(ToDoListObject list)
-        {
-            ControlStructure control = new ControlStructure();
-            control.ObjectInstance = list;
-            control.ID = list.Id;
-            control.IsToDoList = true;
-            control.IsSmartLetExists = list.IsSmartLetExists;
-            control.CreatedDurationText = CommonDataFunctions.GetObjectCreatedDurationOnCorkboard(list);
-            FillImage(control);
-            return control;
         }
 
         /// <summary>
@@ -275,7 +256,6 @@ namespace BelreRio.Controls
 
         private void PlaceOnCanvas(ControlStructure control, bool IsMagnetChecked)
         {
-            control.TransformInk();
             control.RenderTransformOrigin = new Point(0.5, 0.5);
             double scale = 0.63;
             double left = 0, top = 0;
@@ -297,7 +277,7 @@ namespace BelreRio.Controls
             {
                 scale = 0.63;
             }
-            ((TransformGroup)control.RenderTransform).Children[1] = new ScaleTransform(scale, scale);
+            control.TransformInk(0, scale, scale);
             Canvas.SetLeft(control, left);
             Canvas.SetTop(control, top);
             Panel.SetZIndex(control, ++_maxZIndex);
@@ -745,27 +725,11 @@ namespace BelreRio.Controls
         {
             try
             {
-                if (_dragControl != null && !_isDragDropStarted)
+                ControlStructure tapped = EndGesture();
+                // A tap without a move opens the item.
+                if (tapped != null && OpenEditControl != null)
                 {
-                    ControlStructure tapped = _dragMoved ? null : _dragControl;
-                    if (_dragMoved)
-                    {
-                        foreach (UIElement element in lstVisualsHit)
-                        {
-                            SaveObjectLocationSize(element, 0, Canvas.GetLeft(element), Canvas.GetTop(element));
-                        }
-                    }
-                    EndDrag();
-                    // A tap without a move opens the item.
-                    if (tapped != null && OpenEditControl != null)
-                    {
-                        OpenEditControl(tapped);
-                    }
-                }
-                else if (_isDrawing)
-                {
-                    ClearLine();
-                    CreateRectangle();
+                    OpenEditControl(tapped);
                 }
             }
             catch (Exception ex)
@@ -831,8 +795,19 @@ namespace BelreRio.Controls
             {
                 return;
             }
+            EndGesture();
+        }
+
+        /// <summary>
+        /// Ends the drag (the moved items' places are saved) or the line begun on the board, and
+        /// returns the item pressed and released without a move.
+        /// </summary>
+        private ControlStructure EndGesture()
+        {
+            ControlStructure tapped = null;
             if (_dragControl != null && !_isDragDropStarted)
             {
+                tapped = _dragMoved ? null : _dragControl;
                 if (_dragMoved)
                 {
                     foreach (UIElement element in lstVisualsHit)
@@ -842,11 +817,12 @@ namespace BelreRio.Controls
                 }
                 EndDrag();
             }
-            if (_isDrawing)
+            else if (_isDrawing)
             {
                 ClearLine();
                 CreateRectangle();
             }
+            return tapped;
         }
 
         /// <summary>
@@ -1211,28 +1187,13 @@ namespace BelreRio.Controls
                 {
                     return;
                 }
+                // The item templates' IsSmartLetExists triggers disable the magnet labels.
                 Instance.IsSmartLetExists = true;
                 foreach (ControlStructure item in GetAllItems())
                 {
                     if (item == Instance || IsSameItem(item, Instance))
                     {
                         item.IsSmartLetExists = true;
-                        if (View == CorkBoardView.CanvasView && item.Template != null)
-                        {
-                            Label magnet = item.Template.FindName("CreateCanvasMagnet", item) as Label;
-                            if (magnet != null)
-                            {
-                                magnet.IsEnabled = false;
-                            }
-                        }
-                    }
-                }
-                if (CurrentItem != null && IsMagnetChecked && CurrentItem.Template != null)
-                {
-                    Label magnet = CurrentItem.Template.FindName("CreateIndividualMagnet", CurrentItem) as Label;
-                    if (magnet != null)
-                    {
-                        magnet.IsEnabled = false;
                     }
                 }
             }
