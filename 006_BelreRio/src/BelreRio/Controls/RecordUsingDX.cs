@@ -25,7 +25,6 @@ namespace BelreRio.Controls
         private int _nextReadOffset;
         private int _sampleBytes;
 
-        private FileStream _waveFile;
         private BinaryWriter _writer;
         private Thread _thRecord;
         private volatile bool _isRecording;
@@ -77,8 +76,7 @@ namespace BelreRio.Controls
             {
                 Directory.CreateDirectory(strPath);
             }
-            _waveFile = new FileStream(strPath + "\\" + "Voice_" + strName + ".wav", FileMode.Create, FileAccess.ReadWrite, FileShare.Read | FileShare.Delete);
-            _writer = new BinaryWriter(_waveFile);
+            _writer = new BinaryWriter(new FileStream(strPath + "\\" + "Voice_" + strName + ".wav", FileMode.Create, FileAccess.ReadWrite, FileShare.Read | FileShare.Delete));
             _sampleBytes = 0;
             WriteHeader();
         }
@@ -203,7 +201,6 @@ namespace BelreRio.Controls
                 WriteHeader();
                 _writer.Close();
                 _writer = null;
-                _waveFile = null;
             }
         }
     }
