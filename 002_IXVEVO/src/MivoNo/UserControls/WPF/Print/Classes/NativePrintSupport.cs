@@ -247,12 +247,10 @@ namespace MivoNo.UserControls.WPF.Print.Classes
         }
 
         /// <summary>
-        /// Drops the printers, capabilities, selections and previews, so the next print starts afresh.
+        /// Drops the capabilities of the printer (all but the printer list), before a refill.
         /// </summary>
-        internal void Reset()
+        internal void ClearCapabilities()
         {
-            BeginRefill();
-            NativePrintersCollection.Clear();
             OrientationCollection.Clear();
             DuplexingCollection.Clear();
             InputTrayCollection.Clear();
@@ -260,11 +258,21 @@ namespace MivoNo.UserControls.WPF.Print.Classes
             PageMediaTypeCollection.Clear();
             PrintQualityCollection.Clear();
             CopiesCollection.Clear();
+            PageImageableArea = null;
+        }
+
+        /// <summary>
+        /// Drops the printers, capabilities, selections and previews, so the next print starts afresh.
+        /// </summary>
+        internal void Reset()
+        {
+            BeginRefill();
+            NativePrintersCollection.Clear();
+            ClearCapabilities();
             SetSelections(-1, -1, -1, -1, -1, -1, false, false);
             currentSelectedPreviewImage = 0;
             saveApplicationPreferences = false;
             selectedPageMediaSizeName = string.Empty;
-            PageImageableArea = null;
             previewImageCollection = new ObservableCollection<PreviewContent>();
             isRefilling = false;
         }

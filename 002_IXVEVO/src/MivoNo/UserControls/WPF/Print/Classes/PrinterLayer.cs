@@ -110,14 +110,7 @@ namespace MivoNo.UserControls.WPF.Print.Classes
                     ?? FindByName(printers, GetDefaultPrinterName()) ?? printers.FirstOrDefault();
                 printerIndex = printers.IndexOf(selected);
 
-                nativePrintSupport.OrientationCollection.Clear();
-                nativePrintSupport.DuplexingCollection.Clear();
-                nativePrintSupport.InputTrayCollection.Clear();
-                nativePrintSupport.PageMediaSizeCollection.Clear();
-                nativePrintSupport.PageMediaTypeCollection.Clear();
-                nativePrintSupport.PrintQualityCollection.Clear();
-                nativePrintSupport.CopiesCollection.Clear();
-                nativePrintSupport.PageImageableArea = null;
+                nativePrintSupport.ClearCapabilities();
                 if (selected == null)
                 {
                     nativePrintSupport.SetSelections(-1, -1, -1, -1, -1, -1, false, false);
