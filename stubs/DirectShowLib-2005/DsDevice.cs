@@ -6,7 +6,7 @@ using System.Runtime.InteropServices.ComTypes;
 
 namespace DirectShowLib
 {
-    public class DsDevice : IDisposable
+    public class DsDevice
     {
         private DsDevice(IMoniker moniker, string name, string devicePath)
         {
@@ -25,11 +25,6 @@ namespace DirectShowLib
         public static DsDevice[] GetDevicesOfCat(Guid filterCategory)
         {
             return new DsDevice[0];
-        }
-
-        public void Dispose()
-        {
-            Mon = null;
         }
     }
 }

@@ -1,9 +1,8 @@
 // Stand-in for DirectShowLib's filter-graph interfaces and the DirectShow objects behind them
-// (DirectShowLib-2005.dll over quartz.dll / qedit.dll). The graph keeps its filters, and its run
+// (DirectShowLib-2005.dll over quartz.dll / qedit.dll). The graph takes its filters, and its run
 // and window calls succeed; with no capture device there is never a source to render, so stream
 // building reports VFW_E_NO_CAPTURE_HARDWARE and the sample grabber is never connected.
 using System;
-using System.Collections.Generic;
 using System.Runtime.InteropServices.ComTypes;
 
 namespace DirectShowLib
@@ -16,14 +15,9 @@ namespace DirectShowLib
     {
     }
 
-    public interface IMediaSample
-    {
-    }
-
     public interface IGraphBuilder
     {
         int AddFilter(IBaseFilter filter, string name);
-        int RemoveFilter(IBaseFilter filter);
     }
 
     public interface IFilterGraph2 : IGraphBuilder
@@ -41,7 +35,6 @@ namespace DirectShowLib
     public interface IMediaControl
     {
         int Run();
-        int Pause();
         int Stop();
     }
 
@@ -53,20 +46,12 @@ namespace DirectShowLib
         int put_Visible(OABool visible);
     }
 
-    public interface ISampleGrabberCB
-    {
-        int SampleCB(double sampleTime, IMediaSample sample);
-        int BufferCB(double sampleTime, IntPtr buffer, int bufferLength);
-    }
-
     public interface ISampleGrabber
     {
-        int SetOneShot(bool oneShot);
         int SetMediaType(AMMediaType mediaType);
         int GetConnectedMediaType(AMMediaType mediaType);
         int SetBufferSamples(bool bufferThem);
         int GetCurrentBuffer(ref int bufferSize, IntPtr buffer);
-        int SetCallback(ISampleGrabberCB callback, int whichMethodToCallback);
     }
 
     internal static class HResult
@@ -80,19 +65,9 @@ namespace DirectShowLib
     /// <summary>The filter graph manager; also its IMediaControl and IVideoWindow.</summary>
     public class FilterGraph : IFilterGraph2, IMediaControl, IVideoWindow
     {
-        private readonly Dictionary<IBaseFilter, string> filters = new Dictionary<IBaseFilter, string>();
-
         public int AddFilter(IBaseFilter filter, string name)
         {
-            if (filter == null)
-                return HResult.E_INVALIDARG;
-            filters[filter] = name;
-            return HResult.S_OK;
-        }
-
-        public int RemoveFilter(IBaseFilter filter)
-        {
-            return filter != null && filters.Remove(filter) ? HResult.S_OK : HResult.E_INVALIDARG;
+            return filter == null ? HResult.E_INVALIDARG : HResult.S_OK;
         }
 
         public int AddSourceFilterForMoniker(IMoniker moniker, IBindCtx bindContext, string filterName, out IBaseFilter filter)
@@ -103,11 +78,6 @@ namespace DirectShowLib
         }
 
         public int Run()
-        {
-            return HResult.S_OK;
-        }
-
-        public int Pause()
         {
             return HResult.S_OK;
         }
@@ -168,11 +138,6 @@ namespace DirectShowLib
     /// <summary>The sample grabber filter; it is never connected to a source here.</summary>
     public class SampleGrabber : ISampleGrabber, IBaseFilter
     {
-        public int SetOneShot(bool oneShot)
-        {
-            return HResult.S_OK;
-        }
-
         public int SetMediaType(AMMediaType mediaType)
         {
             return mediaType == null ? HResult.E_INVALIDARG : HResult.S_OK;
@@ -191,11 +156,6 @@ namespace DirectShowLib
         public int GetCurrentBuffer(ref int bufferSize, IntPtr buffer)
         {
             return HResult.VFW_E_NOT_CONNECTED;
-        }
-
-        public int SetCallback(ISampleGrabberCB callback, int whichMethodToCallback)
-        {
-            return HResult.S_OK;
         }
     }
 }

@@ -3,7 +3,6 @@
 // cannot be opened and the callers take their own no-device path. A capture buffer, were one
 // made, is plain memory that no device writes to.
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 
@@ -17,8 +16,7 @@ namespace Microsoft.DirectX.DirectSound
     public enum LockFlag
     {
         None = 0,
-        FromWriteCursor = 1,
-        EntireBuffer = 2
+        FromWriteCursor = 1
     }
 
     /// <summary>The wave format of a capture buffer (WAVEFORMATEX).</summary>
@@ -43,11 +41,10 @@ namespace Microsoft.DirectX.DirectSound
     public struct DeviceInformation
     {
         public Guid DriverGuid;
-        public string Description;
     }
 
     /// <summary>The sound capture devices of the system: none here.</summary>
-    public class CaptureDevicesCollection : IEnumerable<DeviceInformation>
+    public class CaptureDevicesCollection
     {
         private readonly List<DeviceInformation> devices = new List<DeviceInformation>();
 
@@ -60,33 +57,20 @@ namespace Microsoft.DirectX.DirectSound
         {
             get { return devices[index]; }
         }
-
-        public IEnumerator<DeviceInformation> GetEnumerator()
-        {
-            return devices.GetEnumerator();
-        }
-
-        IEnumerator IEnumerable.GetEnumerator()
-        {
-            return GetEnumerator();
-        }
     }
 
     /// <summary>An opened capture device.</summary>
-    public class Capture : IDisposable
+    public class Capture
     {
         public Capture(Guid driverGuid)
         {
-            foreach (DeviceInformation device in new CaptureDevicesCollection())
+            CaptureDevicesCollection devices = new CaptureDevicesCollection();
+            for (int i = 0; i < devices.Count; i++)
             {
-                if (device.DriverGuid == driverGuid)
+                if (devices[i].DriverGuid == driverGuid)
                     return;
             }
             throw new ArgumentException("No sound capture device has this driver GUID.", "driverGuid");
-        }
-
-        public void Dispose()
-        {
         }
     }
 
@@ -108,16 +92,12 @@ namespace Microsoft.DirectX.DirectSound
             data = new byte[description.BufferBytes];
         }
 
-        public bool Capturing { get; private set; }
-
         public void Start(bool looping)
         {
-            Capturing = true;
         }
 
         public void Stop()
         {
-            Capturing = false;
         }
 
         public void GetCurrentPosition(out int capturePosition, out int readPosition)
@@ -145,39 +125,6 @@ namespace Microsoft.DirectX.DirectSound
             }
             Buffer.BlockCopy(bytes, 0, result, 0, count);
             return result;
-        }
-
-        public void Dispose()
-        {
-            Capturing = false;
-        }
-    }
-
-    /// <summary>A buffer offset at which the capture signals an event.</summary>
-    public struct BufferPositionNotify
-    {
-        public int Offset;
-        public IntPtr EventNotifyHandle;
-    }
-
-    /// <summary>Position notifications of a capture buffer.</summary>
-    public class Notify : IDisposable
-    {
-        private readonly CaptureBuffer buffer;
-
-        public Notify(CaptureBuffer buffer)
-        {
-            if (buffer == null)
-                throw new ArgumentNullException("buffer");
-            this.buffer = buffer;
-        }
-
-        public void SetNotificationPositions(BufferPositionNotify[] positions)
-        {
-            if (positions == null)
-                throw new ArgumentNullException("positions");
-            if (buffer.Capturing)
-                throw new InvalidOperationException("Notifications cannot be set while the buffer is capturing.");
         }
 
         public void Dispose()
