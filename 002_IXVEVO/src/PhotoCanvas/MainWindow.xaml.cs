@@ -1168,6 +1168,7 @@ namespace PhotoCanvas
 
         private void CreateXMLFileForEdit(string infile)
         {
+            System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(infile));
             // Any old request file is removed before the new one is written.
             if (System.IO.File.Exists(infile))
             {
