@@ -403,7 +403,7 @@ namespace BelreRio.Classes
                 Socket socket = new Socket(endPoint.AddressFamily, SocketType.Stream, ProtocolType.Tcp);
                 socket.Connect(endPoint);
 
-                string uri = "https://www.google.com/accounts/ClientLogin";
+                string uri = System.Configuration.ConfigurationManager.AppSettings["ClientLoginUrl"];
                 NameValueCollection parameters = new NameValueCollection();
                 parameters.Add("accountType", "HOSTED_OR_GOOGLE");
                 parameters.Add("Email", username);

@@ -13,7 +13,8 @@ namespace BelreRio.Objects
     {
         /// <summary>
         /// Kind of note and its state on the board. Notes.xml stores Ink, Audio, Video or Snap;
-        /// a text/handwriting note is an Ink note and a photo note is a Snap note.
+        /// a text/handwriting note is an Ink note and a photo note is a Snap note. The states the
+        /// media notes save, CollapseNote (audio), record (video) and image (photo), are those kinds.
         /// </summary>
         public enum NoteType
         {
@@ -29,9 +30,9 @@ namespace BelreRio.Objects
             Edit,
             Active,
             LoadedOnCorkBoard,
-            CollapseNote,
-            image,
-            record
+            CollapseNote = Audio,
+            image = Snap,
+            record = Video
         }
 
         private string _voiceFileName = string.Empty;

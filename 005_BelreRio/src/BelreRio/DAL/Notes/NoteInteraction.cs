@@ -474,13 +474,16 @@ namespace BelreRio.DAL.Notes
                                     case "Ink": objNote.NoteState = NoteObject.NoteType.Ink;
                                         break;
 
+                                    case "CollapseNote":
                                     case "Audio": objNote.NoteState = NoteObject.NoteType.Audio;
                                         break;
 
+                                    case "record":
                                     case "Video": objNote.NoteState = NoteObject.NoteType.Video;
                                         break;
 
                                     case "Photo":
+                                    case "image":
                                     case "Snap": objNote.NoteState = NoteObject.NoteType.Snap;
                                         break;
 
@@ -1915,13 +1918,16 @@ namespace BelreRio.DAL.Notes
                                     case "Ink": objNote.NoteState = NoteObject.NoteType.Ink;
                                         break;
 
+                                    case "CollapseNote":
                                     case "Audio": objNote.NoteState = NoteObject.NoteType.Audio;
                                         break;
 
+                                    case "record":
                                     case "Video": objNote.NoteState = NoteObject.NoteType.Video;
                                         break;
 
                                     case "Photo":
+                                    case "image":
                                     case "Snap": objNote.NoteState = NoteObject.NoteType.Snap;
                                         break;
 
