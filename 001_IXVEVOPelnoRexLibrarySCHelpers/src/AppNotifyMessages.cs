@@ -3,7 +3,7 @@ using System.Runtime.InteropServices;
 // Class providing external interface for notify messages
 namespace IXVEVO.PelnoRex.Library.SCHelpers
 {
-    internal class AppNotifyMessages
+    public class AppNotifyMessages
     {
         /// <summary>
         /// Registering the same string returns the same message id system-wide, so host and app

@@ -18,13 +18,25 @@ namespace hp.SmartCenter
             InitializeComponent();
             TileList.ItemsSource = AmsRuntimeMgr.HostedAppColl;
             Closing += ControlWindow_Closing;
+            Activated += ControlWindow_Activated;
         }
 
         public AmsRuntimeMgr AmsRuntimeMgr { get; private set; }
 
         private void Tile_Click(object sender, RoutedEventArgs e)
         {
-            ((HostedApplicationInfo)((FrameworkElement)sender).DataContext).Launch();
+            ((HostedApplicationInfo)((FrameworkElement)sender).DataContext).Launch(AmsRuntimeMgr.HostedAppColl);
+        }
+
+        /// <summary>
+        /// The user is back at the tiles: the running hosted programs get the home-view notice.
+        /// </summary>
+        private void ControlWindow_Activated(object sender, System.EventArgs e)
+        {
+            foreach (HostedApplicationInfo hostedApp in AmsRuntimeMgr.HostedAppColl)
+            {
+                hostedApp.PostNotice(HostedApplicationInfo.HomeViewMessage, System.IntPtr.Zero);
+            }
         }
 
         /// <summary>

@@ -1,7 +1,9 @@
 namespace hp.SmartCenter
 {
     using System;
+    using System.IO;
     using System.Windows;
+    using hp.SmartCenter.AmsRuntime;
     using Microsoft.VisualBasic.ApplicationServices;
 
     /// <summary>
@@ -10,9 +12,22 @@ namespace hp.SmartCenter
     /// </summary>
     public partial class SmartCenterApp : Application
     {
+        /// <summary>
+        /// The host's folder that the hosted programs' host library writes to and looks in.
+        /// </summary>
+        private static readonly string HostFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), @"Hewlett-Packard\PelnoRex\SmartCenter 2.0");
+
+        private RequestWatcher _requestWatcher;
+
+        /// <summary>
+        /// As the host that offers widgets, the shell creates the Smartlets folder by which the
+        /// hosted programs find them on, and carries out their requests while it runs.
+        /// </summary>
         protected override void OnStartup(System.Windows.StartupEventArgs e)
         {
             base.OnStartup(e);
+            Directory.CreateDirectory(Path.Combine(HostFolder, "Smartlets"));
+            _requestWatcher = new RequestWatcher(Path.Combine(HostFolder, "Requests"));
             MainWindow = new ControlWindow();
             MainWindow.Show();
         }

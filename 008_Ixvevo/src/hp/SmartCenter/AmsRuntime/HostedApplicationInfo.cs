@@ -1,21 +1,34 @@
 namespace hp.SmartCenter.AmsRuntime
 {
     using System;
+    using System.Collections.Generic;
     using System.ComponentModel;
     using System.Diagnostics;
     using System.IO;
+    using System.Linq;
     using System.Runtime.CompilerServices;
+    using System.Runtime.InteropServices;
+    using System.Threading;
     using System.Windows;
     using System.Windows.Interop;
     using System.Windows.Media;
     using System.Windows.Media.Imaging;
     using hp.SmartCenter.AmsConfig;
+    using IXVEVO.PelnoRex.Library.SCHelpers;
 
     /// <summary>
     /// A tile at run time: its setting, how it is shown, and the process it started.
     /// </summary>
     public class HostedApplicationInfo : INotifyPropertyChanged
     {
+        /// <summary>
+        /// The host library's notices, which its SmartCenter class turns into AppEvent in the
+        /// hosted program.
+        /// </summary>
+        public static readonly uint AttachedMessage = AppNotifyMessages.RegisterWindowMessage(AppNotifyMessages.MessageAppAttached);
+        public static readonly uint LargeViewMessage = AppNotifyMessages.RegisterWindowMessage(AppNotifyMessages.MessageSmartCenterLargeView);
+        public static readonly uint HomeViewMessage = AppNotifyMessages.RegisterWindowMessage(AppNotifyMessages.MessageSmartCenterHomeView);
+
         private string _caption;
         private ImageSource _icon;
         private Color _splashColor;
@@ -42,18 +55,91 @@ namespace hp.SmartCenter.AmsRuntime
         }
 
         /// <summary>
-        /// Starts the tile's program with its arguments, unless it is already running or missing.
+        /// The program's main window, or zero when it is not running or shows none yet.
         /// </summary>
-        public void Launch()
+        public IntPtr MainWindowHandle
         {
-            if (IsRunning || !File.Exists(Ams.AppPath))
+            get
+            {
+                if (!IsRunning)
+                {
+                    return IntPtr.Zero;
+                }
+                _process.Refresh();
+                return _process.MainWindowHandle;
+            }
+        }
+
+        /// <summary>
+        /// Starts the tile's program with its arguments (a website tile's browser with the URL
+        /// alone), waits for its main window, and posts it the attach notice and, like every
+        /// hosted program, the large-view notice with that window's handle. A running program is
+        /// brought to the front and the large-view notice posted again.
+        /// </summary>
+        public void Launch(IEnumerable<HostedApplicationInfo> hostedApps)
+        {
+            List<HostedApplicationInfo> notified = hostedApps.ToList();
+            if (IsRunning)
+            {
+                IntPtr running = MainWindowHandle;
+                SetForegroundWindow(running);
+                PostLargeView(running, notified);
+                return;
+            }
+            if (!File.Exists(Ams.AppPath))
             {
                 return;
             }
-            var startInfo = new ProcessStartInfo(Ams.AppPath, Ams.AppParameters ?? string.Empty);
+            string parameters = Ams.AppParameters ?? string.Empty;
+            var startInfo = new ProcessStartInfo(Ams.AppPath, Ams.AmsType == AppType.WebSite ? parameters.Replace("chromeless ", string.Empty) : parameters);
             startInfo.WorkingDirectory = Path.GetDirectoryName(Ams.AppPath);
             _process = Process.Start(startInfo);
+            int waitTime = Properties.Settings.Default.WindowHandleInitialWaitTime;
+            ThreadPool.QueueUserWorkItem(state =>
+            {
+                IntPtr window = IntPtr.Zero;
+                Stopwatch waited = Stopwatch.StartNew();
+                while (IsRunning && (window = MainWindowHandle) == IntPtr.Zero
+                    && waited.ElapsedMilliseconds < waitTime)
+                {
+                    Thread.Sleep(100);
+                }
+                if (window != IntPtr.Zero)
+                {
+                    PostMessage(window, AttachedMessage, window, IntPtr.Zero);
+                    PostLargeView(window, notified);
+                }
+            });
         }
+
+        /// <summary>
+        /// Posts a notice to the program's main window, when it has one.
+        /// </summary>
+        public void PostNotice(uint message, IntPtr wParam)
+        {
+            IntPtr window = MainWindowHandle;
+            if (window != IntPtr.Zero)
+            {
+                PostMessage(window, message, wParam, IntPtr.Zero);
+            }
+        }
+
+        /// <summary>
+        /// Each hosted program compares the large window's handle with its own.
+        /// </summary>
+        private static void PostLargeView(IntPtr largeWindow, IEnumerable<HostedApplicationInfo> hostedApps)
+        {
+            foreach (HostedApplicationInfo hostedApp in hostedApps)
+            {
+                hostedApp.PostNotice(LargeViewMessage, largeWindow);
+            }
+        }
+
+        [DllImport("user32.dll")]
+        private static extern bool PostMessage(IntPtr hWnd, uint msg, IntPtr wParam, IntPtr lParam);
+
+        [DllImport("user32.dll")]
+        private static extern bool SetForegroundWindow(IntPtr hWnd);
 
         /// <summary>
         /// Asks the program to close its main window and kills it when it has not exited after
