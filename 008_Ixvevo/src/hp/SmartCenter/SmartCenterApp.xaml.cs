@@ -4,6 +4,7 @@ namespace hp.SmartCenter
     using System.IO;
     using System.Windows;
     using hp.SmartCenter.AmsRuntime;
+    using IXVEVO.PelnoRex.Library.SCHelpers;
     using Microsoft.VisualBasic.ApplicationServices;
 
     /// <summary>
@@ -12,11 +13,6 @@ namespace hp.SmartCenter
     /// </summary>
     public partial class SmartCenterApp : Application
     {
-        /// <summary>
-        /// The host's folder that the hosted programs' host library writes to and looks in.
-        /// </summary>
-        private static readonly string HostFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), @"Hewlett-Packard\PelnoRex\SmartCenter 2.0");
-
         private RequestWatcher _requestWatcher;
 
         /// <summary>
@@ -26,8 +22,8 @@ namespace hp.SmartCenter
         protected override void OnStartup(System.Windows.StartupEventArgs e)
         {
             base.OnStartup(e);
-            Directory.CreateDirectory(Path.Combine(HostFolder, "Smartlets"));
-            _requestWatcher = new RequestWatcher(Path.Combine(HostFolder, "Requests"));
+            Directory.CreateDirectory(Path.Combine(SmartCenterVersionSupport.HostFolder, "Smartlets"));
+            _requestWatcher = new RequestWatcher(Path.Combine(SmartCenterVersionSupport.HostFolder, "Requests"));
             MainWindow = new ControlWindow();
             MainWindow.Show();
         }
