@@ -147,8 +147,8 @@ namespace IXVEVO.Helpers
         {
             get
             {
-                // Uses the two oldest stored positions: second-oldest minus oldest.
-                return new Point(this.PrevPoints[this.PrevPoints.Length - 2].X - this.PrevPoints[this.PrevPoints.Length - 1].X, this.PrevPoints[this.PrevPoints.Length - 2].Y - this.PrevPoints[this.PrevPoints.Length - 1].Y);
+                // Uses the current position and the newest stored position: current minus newest.
+                return new Point(this._x - this.PrevPoints[0].X, this._y - this.PrevPoints[0].Y);
             }
         }
     }
