@@ -40,7 +40,7 @@ namespace IXVEVO.Touch
 
         public int DecodePixelWidth
         {
-            get { return ((BitmapImage)TheImage.Source).DecodePixelWidth; }
+            get { BitmapImage bi = TheImage.Source as BitmapImage; return bi != null ? bi.DecodePixelWidth : 0; }
             // Decodes at 1.25 times the requested width, so the getter returns the scaled value,
             // not the one assigned. Assigning 400 decodes at 500.
             set { GenerateSource((int)(value * 1.25)); }
@@ -92,6 +92,7 @@ namespace IXVEVO.Touch
                             DecodePixelWidth = (int)this.ScaledWidth;
                         }));
                     }));
+                    ScalingThread.IsBackground = true;
                 }
 
                 // While the thread is still waiting, resetting the counter postpones the re-decode
