@@ -274,6 +274,7 @@ namespace IXVEVO.Visuals
                 this.Dispatcher.Invoke(new ThreadStart(() =>
                     {
                         // If we're collapsed, these will get handled when we expand this guy
+                        MainSelector.Scrollable = true;
                         if (ToggleButton.IsChecked.Value)
                         {
                             UpdateWidthResource();
@@ -333,8 +334,8 @@ namespace IXVEVO.Visuals
         }
 
         /// <summary>
-        /// Returns null as soon as it passes the point where the folder would be, which assumes
-        /// ItemData is ordered by FullPath, while InsertOrUpdateFolder orders entries by Title.
+        /// Returns null as soon as it passes the point where the folder would be, which relies on
+        /// ItemData being ordered by Title, as InsertOrUpdateFolder keeps it.
         /// </summary>
         public ImageFolderIcon FindImageFolder(string folder)
         {
@@ -345,7 +346,7 @@ namespace IXVEVO.Visuals
                 {
                     return MainSelector.GetItems()[i] as ImageFolderIcon;
                 }
-                else if (currFolders[i].FullPath.CompareTo(folder) > 0)
+                else if (currFolders[i].Title.CompareTo(folder.Substring(folder.LastIndexOf('\\') + 1)) > 0)
                     return null;
             }
             return null;
