@@ -47,9 +47,9 @@ namespace IXVEVO.Visuals
         {
             InitializeComponent(); //construct
 
-            // This constructor sets only the brush and leaves _target null, so dragging on a map
-            // built this way throws in MiniMap_MouseMove until Target is set.
+            // This constructor sets the brush, and sets _target when target is a TwoTouchCanvas.
             MapImg.Visual = target; //make image from target
+            _target = target as TwoTouchCanvas;
         }
 
         private Point PrevMousePoint;
@@ -64,7 +64,7 @@ namespace IXVEVO.Visuals
         private void MiniMap_MouseMove(object sender, MouseEventArgs e)
         {
             
-            if (e.LeftButton == MouseButtonState.Pressed)
+            if (e.LeftButton == MouseButtonState.Pressed && Target != null)
             {
                 double xmove = e.GetPosition(this).X - PrevMousePoint.X;
                 double ymove = e.GetPosition(this).Y - PrevMousePoint.Y;
