@@ -48,7 +48,7 @@ namespace IXVEVO.Visuals {
             EnabledView.Opacity = 1;
             DisabledView.Opacity = 0;
             EnabledView.Visibility = System.Windows.Visibility.Visible;
-            DisabledView.Visibility = System.Windows.Visibility.Visible;
+            DisabledView.Visibility = System.Windows.Visibility.Hidden;
         }
         public void Disable()
         {
