@@ -357,8 +357,8 @@ namespace MivoNo.UserControls.WPF.Print.Classes
         #region PrinterStatus
         private void printerLayer_NotifyPrinterStatus(PrintQueueStatus printQueueStatus)
         {
-            // Any status reported by the printer layer is treated as an error, which blocks every
-            // later SetPrintContents call.
+            // Any status reported by the printer layer is treated as an error, which blocks
+            // later SetPrintContents calls until Reset.
             isInErrorState = true;
             if (ShowMessageBoxForMessage != null)
             {
@@ -882,6 +882,7 @@ namespace MivoNo.UserControls.WPF.Print.Classes
                 previewContentCollectionPortraitOrientation = null;
 
                 contentType = PrintContentEnum.Unsupported;
+                isInErrorState = false;
                 // Handlers are removed so the shared PrinterLayer and NativePrintSupport instances
                 // stop calling into this object after Reset.
                 printerLayer.NotifyPrinterStatus -= new PrinterLayer.NotifyPrinterReadyStatusEventHandler(printerLayer_NotifyPrinterStatus);
@@ -966,8 +967,8 @@ namespace MivoNo.UserControls.WPF.Print.Classes
         /// <param name="preferredPaperSizes">Collection of PageMediaSize that views the application preference.</param>
         internal void SetPrintContents(List<Visual> visualCollection, List<PageMediaSize> preferredPaperSizes)
         {
-            // Once a printer status report has set the error state, no content is accepted. Reset
-            // does not clear this flag.
+            // Once a printer status report has set the error state, no content is accepted until
+            // Reset clears this flag.
             if (isInErrorState)
             {
                 return;
@@ -1155,7 +1156,7 @@ namespace MivoNo.UserControls.WPF.Print.Classes
             foreach (PageMediaSize mediaSize in this.preferredPaperSizeCollectionFromApplication)
             {
                 // Sizes with neither a positive height nor a positive width are ignored.
-                if ((mediaSize.Height.Value > 0.0) || (mediaSize.Width.Value > 0.0))
+                if ((mediaSize.Height > 0.0) || (mediaSize.Width > 0.0))
                 {
                     flag = false;
                     foreach (PageMediaSize size2 in this.nativePrintSupport.PageMediaSizeCollection)
