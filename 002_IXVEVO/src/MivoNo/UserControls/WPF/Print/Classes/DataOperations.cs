@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.IO;
+using System.Globalization;
 using System.Xml;
 using System.Printing;
 using MivoNo.UserControls.WPF.Print.BusinessObjects;
@@ -244,7 +245,7 @@ namespace MivoNo.UserControls.WPF.Print.Classes
                 // found, so it would also match PaperSize elements in any other
                 // PreferredPaperSizes section directly under DataRoot.
                 XmlNodeList preferredSizeList = preferredPaperSizeNode.SelectNodes("/DataRoot/PreferredPaperSizes/PaperSize");
-                paperSizeList = GetPaperSizes(preferredSizeList);
+                paperSizeList = GetPaperSizes(preferredSizeList, CultureInfo.CurrentCulture);
             }
             //The paper size node isn't there
             else
@@ -260,7 +261,7 @@ namespace MivoNo.UserControls.WPF.Print.Classes
                 if (preferredPaperSizeNode != null)
                 {
                     XmlNodeList preferredSizeList = preferredPaperSizeNode.SelectNodes("/DataRoot/PreferredPaperSizes/PaperSize");
-                    paperSizeList = GetPaperSizes(preferredSizeList);
+                    paperSizeList = GetPaperSizes(preferredSizeList, CultureInfo.CurrentCulture);
                 }
             }
             return paperSizeList;
@@ -277,7 +278,7 @@ namespace MivoNo.UserControls.WPF.Print.Classes
             if (northAmericanPaperSizeNode != null)
             {
                 XmlNodeList preferredSizeList = northAmericanPaperSizeNode.SelectNodes("/DataRoot/NorthAmericanPaperSizes/PaperSize");
-                paperSizeList = GetPaperSizes(preferredSizeList);
+                paperSizeList = GetPaperSizes(preferredSizeList, CultureInfo.InvariantCulture);
             }
             //In case the paper size node isn't there
             else
@@ -293,7 +294,7 @@ namespace MivoNo.UserControls.WPF.Print.Classes
                 if (northAmericanPaperSizeNode != null)
                 {
                     XmlNodeList preferredSizeList = northAmericanPaperSizeNode.SelectNodes("/DataRoot/NorthAmericanPaperSizes/PaperSize");
-                    paperSizeList = GetPaperSizes(preferredSizeList);
+                    paperSizeList = GetPaperSizes(preferredSizeList, CultureInfo.InvariantCulture);
                 }
             }
             return paperSizeList;
@@ -303,8 +304,11 @@ namespace MivoNo.UserControls.WPF.Print.Classes
         /// Converts the XmlNodeList into a Paper Size Collection
         /// </summary>
         /// <param name="paperSizeList"></param>
+        /// <param name="numberFormat">The culture the section's numbers were written in: the current one
+        /// for the preferred sizes, which Conversion writes, and the invariant one for the built-in
+        /// North American sizes.</param>
         /// <returns></returns>
-        private List<PageMediaSize> GetPaperSizes(XmlNodeList paperSizeList)
+        private List<PageMediaSize> GetPaperSizes(XmlNodeList paperSizeList, IFormatProvider numberFormat)
         {
             List<PageMediaSize> paperSizeCollection = new List<PageMediaSize>();
             if (paperSizeList != null)
@@ -318,8 +322,8 @@ namespace MivoNo.UserControls.WPF.Print.Classes
                         string paperSizeName = paperSize.GetAttribute("Name");
                         string paperSizeWidth = paperSize.GetAttribute("Width");
                         string paperSizeHeight = paperSize.GetAttribute("Height");
-                        double convertedWidth = Convert.ToDouble(paperSizeWidth);
-                        double convertedHeight = Convert.ToDouble(paperSizeHeight);
+                        double convertedWidth = Convert.ToDouble(paperSizeWidth, numberFormat);
+                        double convertedHeight = Convert.ToDouble(paperSizeHeight, numberFormat);
                         // Sizes with a zero or negative dimension are skipped without an error.
                         if (convertedWidth > 0 && convertedHeight > 0)
                         {
