@@ -25,6 +25,8 @@ namespace PhotoCanvas.Workers
         /// Non-generic Queue shared between the caller and the worker thread.
         /// </summary>
         private Queue UpdateTasks;
+        private readonly object SyncRoot = new object();
+        private bool Working;
 
         #endregion Fields
 
@@ -47,32 +49,41 @@ namespace PhotoCanvas.Workers
         public void InitializeImage(Image img, string filename, int decodePixelWidth)
         {
             Task task = new Task(img, filename, decodePixelWidth);
-            UpdateTasks.Enqueue(task);
-            // A thread that has already drained the queue is replaced, since a finished thread
-            // cannot be restarted.
-            if (!ImageThread.IsAlive)
+            lock (SyncRoot)
             {
-                ImageThread = new Thread(new ThreadStart(StartWorking));
-                ImageThread.Start();
+                UpdateTasks.Enqueue(task);
+                // A thread that has already drained the queue is replaced, since a finished thread
+                // cannot be restarted.
+                if (!Working)
+                {
+                    Working = true;
+                    ImageThread = new Thread(new ThreadStart(StartWorking));
+                    ImageThread.Start();
+                }
             }
         }
         public void InitializeImage(Image img, string filename)
         {
             Task task = new Task(img, filename);
-            UpdateTasks.Enqueue(task);
-            if (!ImageThread.IsAlive)
+            lock (SyncRoot)
             {
-                ImageThread = new Thread(new ThreadStart(StartWorking));
-                ImageThread.Start();
+                UpdateTasks.Enqueue(task);
+                if (!Working)
+                {
+                    Working = true;
+                    ImageThread = new Thread(new ThreadStart(StartWorking));
+                    ImageThread.Start();
+                }
             }
         }
         // Private Methods (1) 
 
         private void StartWorking()
         {
-            while (UpdateTasks.Count > 0)
+            while (HasTasks())
             {
-                Task task = (Task)UpdateTasks.Dequeue();
+                Task task;
+                lock (SyncRoot) task = (Task)UpdateTasks.Dequeue();
                 Image taskedImage = task.ImageControl;
                 try
                 {
@@ -104,11 +115,24 @@ namespace PhotoCanvas.Workers
                     if (task.Attempts < MAX_ATTEMPTS)
                     {
                         task.Attempts++;
-                        UpdateTasks.Enqueue(task);
+                        lock (SyncRoot) UpdateTasks.Enqueue(task);
                     }
                 }
                 // Pause between images, including retries, to throttle decoding.
                 Thread.Sleep(IMAGE_WAIT_TIME);
+            }
+        }
+
+        private bool HasTasks()
+        {
+            lock (SyncRoot)
+            {
+                if (UpdateTasks.Count > 0)
+                {
+                    return true;
+                }
+                Working = false;
+                return false;
             }
         }
 
