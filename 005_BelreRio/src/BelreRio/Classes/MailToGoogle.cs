@@ -121,9 +121,8 @@ namespace BelreRio.Classes
                     smtpClient = new SmtpClientEx(provider, Convert.ToInt32(port));
                 }
                 NetworkCredential loginInfo = new NetworkCredential(username, password);
-                // SSL is always on for this client. The _isSLLEnable value chosen above is never
-                // applied here.
-                smtpClient.EnableSsl = true;
+                // SSL follows the _isSLLEnable value chosen above.
+                smtpClient.EnableSsl = _isSLLEnable;
                 smtpClient.UseDefaultCredentials = false;
                 smtpClient.Credentials = loginInfo;
                 MailMessage msg = new MailMessage();
