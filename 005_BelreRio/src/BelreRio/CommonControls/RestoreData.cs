@@ -650,7 +650,10 @@ namespace BelreRio.CommonControls
         {
             try
             {
-                string user = @"Everyone";
+                // The shared data under the common application data folder stays open to every
+                // account of the machine; the per-user folder with the users file is kept to the
+                // current user.
+                string user = FileName.StartsWith(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData)) ? System.Security.Principal.WindowsIdentity.GetCurrent().Name : @"Everyone";
                 FileSystemRights rights = FileSystemRights.FullControl;
                 AccessControlType controlType = AccessControlType.Allow;
 
