@@ -383,6 +383,10 @@ namespace BelreRio.CommonControls
                     
                    
                     UIElement ivc = e.Source as UIElement;
+                    while (ivc != null && VisualTreeHelper.GetParent(ivc) != this)
+                    {
+                        ivc = VisualTreeHelper.GetParent(ivc) as UIElement;
+                    }
                   
                     SetCurrentSelectedItem(ivc);
                                       
@@ -448,6 +452,7 @@ namespace BelreRio.CommonControls
             if (_mouseDown)
             {
                 UpdateCenterElement();
+                _animateAfterRelease = true;
                 Point pt = (Point)InternalChildren[SelectedItem].GetValue(ChildLocationProperty);
                 if (Math.Abs(_mouseMoveDiff) < 5)
                 { _distanceToTravel = -(_centerOffset - pt.X); }
@@ -520,8 +525,12 @@ namespace BelreRio.CommonControls
                 Point childPoint = new Point(0, 0);
                 Point virtualPoint = new Point(0, 0);
                 childPoint.X = _centerOffset;
-                // Indexes InternalChildren with SelectedItem, which starts at 1. A panel holding
-                // exactly one child would therefore index past the end.
+                // Indexes InternalChildren with SelectedItem, which starts at 1, so it is first
+                // pulled back inside range when the panel holds fewer children.
+                if (_selectedItem >= InternalChildren.Count)
+                {
+                    _selectedItem = InternalChildren.Count - 1;
+                }
                 InternalChildren[SelectedItem].SetValue(ChildLocationProperty, childPoint);
                 InternalChildren[SelectedItem].SetValue(ChildTargetLocationProperty, childPoint);
                 InternalChildren[SelectedItem].Measure(ChildSize);
