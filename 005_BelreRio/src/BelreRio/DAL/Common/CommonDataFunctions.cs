@@ -813,9 +813,11 @@ namespace BelreRio.DAL.Common
         public DateTime GetCalendarLastUpdatedDate(string CalendarName)
         {
             XmlDocument xmlDOC = LoadXMLFile(CalendarsFile);
+            if (xmlDOC == null || xmlDOC.DocumentElement == null)
+                return CultureInfo.CurrentCulture.Calendar.MinSupportedDateTime;
             XmlElement xEle = xmlDOC.DocumentElement;
             XmlElement xCalanderNode;
-            string strDate = ConvertDateToString(CultureInfo.CurrentCulture.Calendar.MinSupportedDateTime);
+            string strDate = CultureInfo.CurrentCulture.Calendar.MinSupportedDateTime.ToString(new CultureInfo("en-US"));
             foreach (XmlNode xNode in xEle)
             {
                 xCalanderNode = xNode as XmlElement;
@@ -832,9 +834,11 @@ namespace BelreRio.DAL.Common
         public DateTime GetApplicationLastUpdatedDate(string CalendarName)
         {
             XmlDocument xmlDOC = LoadXMLFile(CalendarsFile);
+            if (xmlDOC == null || xmlDOC.DocumentElement == null)
+                return CultureInfo.CurrentCulture.Calendar.MinSupportedDateTime;
             XmlElement xEle = xmlDOC.DocumentElement;
             XmlElement xCalanderNode;
-            string strDate = ConvertDateToString(CultureInfo.CurrentCulture.Calendar.MinSupportedDateTime);
+            string strDate = CultureInfo.CurrentCulture.Calendar.MinSupportedDateTime.ToString(new CultureInfo("en-US"));
             foreach (XmlNode xNode in xEle)
             {
                 xCalanderNode = xNode as XmlElement;
