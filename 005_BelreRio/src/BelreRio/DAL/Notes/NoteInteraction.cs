@@ -444,8 +444,7 @@ namespace BelreRio.DAL.Notes
                             objNote.NoteCreatedByUser = common.GetFamilyID();
                         }
 
-                        // A missing or empty NoteLastEditedBy leaves NoteLastEditedByUser at its
-                        // default. The branches below assign NoteCreatedByUser.
+                        // A missing or empty NoteLastEditedBy is attributed to the family id.
                         if (common.CheckTagExists("NoteLastEditedBy", xEx))
                         {
                             if (xEx.GetFirstElementByTagName("NoteLastEditedBy").InnerText != null && xEx.GetFirstElementByTagName("NoteLastEditedBy").InnerText != string.Empty)
@@ -454,12 +453,12 @@ namespace BelreRio.DAL.Notes
                             }
                             else
                             {
-                                objNote.NoteCreatedByUser = common.GetFamilyID();
+                                objNote.NoteLastEditedByUser = common.GetFamilyID();
                             }
                         }
                         else
                         {
-                            objNote.NoteCreatedByUser = common.GetFamilyID();
+                            objNote.NoteLastEditedByUser = common.GetFamilyID();
                         }
 
                         if (common.CheckTagExists("NoteState", xEx))
@@ -1900,12 +1899,12 @@ namespace BelreRio.DAL.Notes
                             }
                             else
                             {
-                                objNote.NoteCreatedByUser = common.GetFamilyID();
+                                objNote.NoteLastEditedByUser = common.GetFamilyID();
                             }
                         }
                         else
                         {
-                            objNote.NoteCreatedByUser = common.GetFamilyID();
+                            objNote.NoteLastEditedByUser = common.GetFamilyID();
                         }
 
                         if (common.CheckTagExists("NoteState", xEx))
@@ -2094,7 +2093,7 @@ namespace BelreRio.DAL.Notes
         {
             try
             {
-                XmlDocument xdocAssignedUsers = common.LoadXMLFile(CommonDataFunctions.EventsAssignedUserFile);
+                XmlDocument xdocAssignedUsers = common.LoadXMLFile(CommonDataFunctions.NotesFile);
 
                 if (xdocAssignedUsers != null)
                 {
@@ -2110,9 +2109,10 @@ namespace BelreRio.DAL.Notes
                             {
                                 if (xEx.GetFirstElementByTagName("IsTrashed").InnerXml.ToString().ToLower() == "true")
                                 {
-                                    //Delete from the EventAssignedUSers
+                                    //Delete from the notes file
                                     Xroot.RemoveChild(xList[i]);
-                                    xdocAssignedUsers.Save(CommonDataFunctions.EventsAssignedUserFile);
+                                    xdocAssignedUsers.Save(CommonDataFunctions.NotesFile);
+                                    xmlNotesDocument = xdocAssignedUsers;
                                 }
                             }
                         }
