@@ -719,13 +719,13 @@ namespace BelreRio.DAL.ToDoList
 
                         if (common.CheckTagExists("Title", xmlExElement) == true)
                         {
-                            xmlExElement.GetFirstElementByTagName("Title").InnerXml =
+                            xmlExElement.GetFirstElementByTagName("Title").InnerText =
                                 ToDoList.Title == null ? string.Empty : ToDoList.Title;
                         }
                         else
                         {
                             System.Xml.XmlNode titleElement = xmlToDoListsDocument.CreateElement("Title");
-                            titleElement.InnerXml = ToDoList.Title;
+                            titleElement.InnerText = ToDoList.Title;
                             rootElement.AppendChild(titleElement);
                         }
 
@@ -941,10 +941,10 @@ namespace BelreRio.DAL.ToDoList
                     {
                         strIsListSmartlet  = ToDoList.IsSmartLetExists.ToString();
                     }
-                    // These values are parsed as markup. Title is inserted unescaped here, while
+                    // These values are parsed as markup. Title is escaped first here, while
                     // items pass through ModifyString.
                     StringBuilder XmlString = new StringBuilder();
-                    XmlString.Append("<Title>" + ToDoList.Title + "</Title>");
+                    XmlString.Append("<Title>" + System.Security.SecurityElement.Escape(ToDoList.Title) + "</Title>");
                     XmlString.Append("<Author>" + ToDoList.Author + "</Author>");
                     XmlString.Append("<LastUpdatedBy>" + ToDoList.ListLastEditedByUser + "</LastUpdatedBy>");                   
                     XmlString.Append("<IsTrashed>" + ToDoList.IsTrashed + "</IsTrashed>");
@@ -1233,9 +1233,9 @@ namespace BelreRio.DAL.ToDoList
                 if (xmlToDoListsDocument == null) return false;
 
                 XmlElement dataelement = xmlToDoListsDocument.DocumentElement;
-                // Entries are looked up directly under DataRoot, while SaveListXMLForSmartlet
-                // stores them under DataRoot/Collection.
-                XmlNode rootElement = xmlToDoListsDocument.SelectSingleNode("/DataRoot/List" + "[@Id='" + List.Id + "']");
+                // Entries are looked up under DataRoot/Collection, where SaveListXMLForSmartlet
+                // stores each one in a Collection of its own, which is removed with it.
+                XmlNode rootElement = xmlToDoListsDocument.SelectSingleNode("/DataRoot/Collection/List" + "[@Id='" + List.Id + "']");
 
                 bool status = true;
 
@@ -1261,10 +1261,9 @@ namespace BelreRio.DAL.ToDoList
 
                     if (status)
                     {
-                        dataelement.RemoveChild(rootElement);
+                        dataelement.RemoveChild(rootElement.ParentNode);
 
-                        xmlToDoListsDocument.Save(CommonDataFunctions.ListFile);
-                        xmlToDoListDoument = xmlToDoListsDocument;
+                        xmlToDoListsDocument.Save(CommonDataFunctions.ListSmartLetFile);
 
                         return true;
                     }
@@ -2084,12 +2083,12 @@ namespace BelreRio.DAL.ToDoList
 
                     if (common.CheckTagExists("Title", xmlExElement) == true)
                     {
-                        xmlExElement.GetFirstElementByTagName("Title").InnerXml = ToDoList.Title == null ? string.Empty : ToDoList.Title;
+                        xmlExElement.GetFirstElementByTagName("Title").InnerText = ToDoList.Title == null ? string.Empty : ToDoList.Title;
                     }
                     else
                     {
                         XmlNode Header = xdocList.CreateElement("Title");
-                        Header.InnerXml = ToDoList.Title;
+                        Header.InnerText = ToDoList.Title;
                         xelm.AppendChild(Header);
                     }
 
@@ -2171,7 +2170,7 @@ namespace BelreRio.DAL.ToDoList
                     }
                     #endregion       
 
-                    xdocList.Save(CommonDataFunctions.ListSmartLetFile);
+                    xdocList.Save(strXmlPath);
                 }
                 #endregion
 
@@ -2213,7 +2212,7 @@ namespace BelreRio.DAL.ToDoList
                     }
 
                     StringBuilder XmlString = new StringBuilder();
-                    XmlString.Append("<Title>" + ToDoList.Title + "</Title>");
+                    XmlString.Append("<Title>" + System.Security.SecurityElement.Escape(ToDoList.Title) + "</Title>");
                     XmlString.Append("<Author>" + ToDoList.Author + "</Author>");
                     XmlString.Append("<LastUpdatedBy>" + ToDoList.ListLastEditedByUser + "</LastUpdatedBy>");
                     XmlString.Append("<IsTrashed>" + ToDoList.IsTrashed + "</IsTrashed>");
