@@ -143,16 +143,17 @@ namespace BelreRio.DAL.User
                     // The icon is stored as the ImageSource's string form. GetUserDetails converts
                     // that string back through ImageSourceConverter.
                     string imgIcon = objUser.Icon == null ? string.Empty : objUser.Icon.ToString();
-                    // The values are placed into InnerXml, so they are parsed as markup, not
-                    // escaped. A value containing '<' or '&' must be well-formed XML or the call
-                    // lands in the catch block and returns false. UserFont is not written here, so
+                    // The values are placed into InnerXml. The name and email are escaped; the
+                    // other values are parsed as markup, so one containing '<' or '&' must be
+                    // well-formed XML or the call lands in the catch block and returns false.
+                    // UserFont is not written here, so
                     // GetUserDetails falls back to "Arial" until SaveUserNoteColorSettings adds
                     // it.
-                    userE.InnerXml = "<IsSelected>" + objUser.IsSelected.ToString() + "</IsSelected><UserName>" + objUser.Name +
+                    userE.InnerXml = "<IsSelected>" + objUser.IsSelected.ToString() + "</IsSelected><UserName>" + System.Security.SecurityElement.Escape(objUser.Name) +
                         "</UserName><UserpenBrushColor>" + objUser.PenBrushColor +
                         "</UserpenBrushColor><UserPenSize>" + objUser.PenSize +
                         "</UserPenSize><UserNoteBackgroundColor>" + objUser.NoteBackground +
-                        "</UserNoteBackgroundColor><UserEmail>" + objUser.Email +
+                        "</UserNoteBackgroundColor><UserEmail>" + System.Security.SecurityElement.Escape(objUser.Email) +
                         "</UserEmail><DefaultWebCam>" + objUser.DefaultWebCam +
                         "</DefaultWebCam><IsFamily>" + objUser.IsFamily.ToString() +
                         "</IsFamily><UserIconImage>" +
@@ -394,14 +395,13 @@ namespace BelreRio.DAL.User
                         XmlNode name = null, imageNode = null;
                         if (common.CheckTagExists("UserName", UserHelper))
                         {
-                            // InnerXml parses the name as markup, so the same well-formed rule as
-                            // in AddUser applies.
-                            UserHelper.GetFirstElementByTagName("UserName").InnerXml = User.Name;
+                            // InnerText stores the name as plain text, escaped as in AddUser.
+                            UserHelper.GetFirstElementByTagName("UserName").InnerText = User.Name;
                         }
                         else
                         {
                             name = xDoc.CreateElement("UserName");
-                            name.InnerXml = User.Name;
+                            name.InnerText = User.Name;
                             root.AppendChild(name);
                         }
 
@@ -508,8 +508,8 @@ namespace BelreRio.DAL.User
             {
                 XmlDocument xDoc = common.LoadXMLFile(CommonDataFunctions.UsersFile);
                 XmlElement root = xDoc.DocumentElement;
-                XmlElementEx UserHelper = new XmlElementEx(root);
                 root = (XmlElement)root.SelectSingleNode(@"/DataRoot/User[@Id='" + UserId + @"']");
+                XmlElementEx UserHelper = new XmlElementEx(root);
                 if (root != null)
                 {
                     if (common.CheckTagExists("DefaultWebCam", UserHelper))
@@ -546,8 +546,8 @@ namespace BelreRio.DAL.User
             {
                 XmlDocument xDoc = common.LoadXMLFile(CommonDataFunctions.UsersFile);
                 XmlElement root = xDoc.DocumentElement;
-                XmlElementEx UserHelper = new XmlElementEx(root);
                 root = (XmlElement)root.SelectSingleNode(@"/DataRoot/User[@Id='" + UserId + @"']");
+                XmlElementEx UserHelper = new XmlElementEx(root);
                 if (root != null)
                 {
                     XmlNode xParent;
@@ -623,13 +623,23 @@ namespace BelreRio.DAL.User
                 XmlElement element = (XmlElement)root.SelectSingleNode(@"/DataRoot/User[@Id='" + UserId + @"']");
                 if (element != null)
                 {
-                    // The check compares the attribute with lowercase "true" only. The IsSelected
-                    // written by AddUser is a child element holding "True", which this attribute
-                    // check does not read.
-                    if (element.GetAttribute("IsSelected").ToString() == "true")
+                    // The check reads both the IsSelected attribute and the IsSelected child
+                    // element written by AddUser, which holds "True".
+                    XmlElementEx DeleteHelper = new XmlElementEx(element);
+                    if (element.GetAttribute("IsSelected").ToString() == "true" ||
+                        (common.CheckTagExists("IsSelected", DeleteHelper) && string.Equals(DeleteHelper.GetFirstElementByTagName("IsSelected").InnerText, "true", StringComparison.OrdinalIgnoreCase)))
                     {
                         XmlElement rootUser = (XmlElement)root.SelectSingleNode(@"/DataRoot/User[@Id='" + 1001 + @"']");
                         rootUser.SetAttribute("IsSelected", "true");
+                        XmlElementEx RootHelper = new XmlElementEx(rootUser);
+                        if (common.CheckTagExists("IsSelected", RootHelper))
+                            RootHelper.GetFirstElementByTagName("IsSelected").InnerText = true.ToString();
+                        else
+                        {
+                            XmlNode selNode = xDoc.CreateElement("IsSelected");
+                            selNode.InnerText = true.ToString();
+                            rootUser.AppendChild(selNode);
+                        }
                     }
                     root.RemoveChild(element);
                     xDoc.Save(CommonDataFunctions.UsersFile);
