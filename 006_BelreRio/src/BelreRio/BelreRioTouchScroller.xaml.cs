@@ -6,6 +6,7 @@ namespace BelreRio {
         /// A public parameterless constructor lets XAML markup create this control.
         /// </summary>
         public BelreRioTouchScroller() {
+            InitializeComponent();
         }
     }
 }
