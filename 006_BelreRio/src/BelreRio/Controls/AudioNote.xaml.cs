@@ -654,19 +654,22 @@ namespace BelreRio.Controls
 		//</summary>
 		private void DeleteFile(object strVoiceFileDelete)
 		{
-			try
+			while (true)
 			{
-				if (System.IO.File.Exists(strVoiceFileDelete.ToString()))
+				try
 				{
-					System.IO.File.Delete(strVoiceFileDelete.ToString());
+					if (System.IO.File.Exists(strVoiceFileDelete.ToString()))
+					{
+						System.IO.File.Delete(strVoiceFileDelete.ToString());
+					}
+					return;
 				}
-			}
-			catch (Exception)
-			{
-				// Retries every 2 ms with no limit, for example while the file is still held open
-				// by playback.
-				Thread.Sleep(2);
-				DeleteFile(strVoiceFileDelete.ToString());
+				catch (Exception)
+				{
+					// Retries every 2 ms with no limit, for example while the file is still held open
+					// by playback.
+					Thread.Sleep(2);
+				}
 			}
 		}
 
