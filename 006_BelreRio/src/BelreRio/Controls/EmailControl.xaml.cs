@@ -797,7 +797,7 @@ namespace BelreRio.Controls {
                 }
                 if(MailID != null) {
                     foreach(string mail in MailID) {
-                        if(!(mail.Length > l)) {
+                        if(!(mail.Length > Filter.Length)) {
                             l = mail.Length;
                         }
                         else {
@@ -912,8 +912,8 @@ namespace BelreRio.Controls {
                 if(ReturnEmails == null) {
                     ReturnEmails = new List<EmailObject>();
                 }
-                // ID "0", null or empty gives an empty snapshot. Otherwise the snapshot becomes
-                // the returned list itself, which shares its objects with the displayed rows.
+                // ID "0", null or empty gives an empty snapshot. Otherwise the snapshot holds
+                // copies of the returned addresses, separate from the displayed rows.
                 if(ID == "0" || ID == null || ID == string.Empty) {
                     if(_lstExistingEmails != null) {
                         _lstExistingEmails.Clear();
@@ -923,7 +923,13 @@ namespace BelreRio.Controls {
                     if(_lstExistingEmails == null) {
                         _lstExistingEmails = new List<EmailObject>();
                     }
-                    _lstExistingEmails = ReturnEmails;
+                    _lstExistingEmails.Clear();
+                    for(int i = 0; i < ReturnEmails.Count; i++) {
+                        EmailObject objCopy = new EmailObject();
+                        objCopy.Content = ReturnEmails[i].Content;
+                        objCopy.IsSelected = ReturnEmails[i].IsSelected;
+                        _lstExistingEmails.Add(objCopy);
+                    }
                 }
                 lbxEmail.Items.Clear();
                 if(ReturnEmails != null) {
