@@ -252,6 +252,10 @@ namespace BelreRio.Controls
                         this.btnOk.Visibility = Visibility.Hidden;
                     }
                 }
+                if (this.btnNo != null)
+                {
+                    this.btnNo.Visibility = showCancel ? Visibility.Visible : Visibility.Hidden;
+                }
             }
             catch (Exception exception)
             {
