@@ -373,6 +373,7 @@ namespace BelreRio.Controls
         }
 
         public FileBrowserTreeViewItem(string Header)
+            : this()
         {
             this.Header = Header;
         }
