@@ -301,7 +301,7 @@ namespace BelreRio.Controls
                         {
                             FontWidth = 27;
                         }
-                        else if (value.ToString().ToLowerInvariant().Contains("Meiryo".ToLowerInvariant()))
+                        else if (value.ToString().ToLowerInvariant().Contains("Simsun".ToLowerInvariant()))
                         {
                             FontWidth = 30;
                         }
@@ -739,7 +739,7 @@ namespace BelreRio.Controls
             this.NoteType = note.NoteType;
             this.Strokes = note.Strokes;
             this.ImageStrokes = note.ImageStrokes;
-            this.BGImage = note.BGImage;
+            if (note.BGImage != null) this.BGImage = note.BGImage;
             this.DefaultDrawingAttributes = note.DefaultDrawingAttributes;
             this.EditingMode = note.EditingMode;
             this.AudioTimeText = note.AudioTimeText;
@@ -768,8 +768,8 @@ namespace BelreRio.Controls
             this.DefaultDrawingAttributes.Height = this.DefaultDrawingAttributes.Height;
             this.Strokes = Note.StrokeCollections;
             this.NoteText = Note.NoteText;
-            this.FontType = CommonControls.Common.GetFontResource(Note.NoteFont);
             this.NoteType = Note.NoteState;
+            this.FontType = CommonControls.Common.GetFontResource(Note.NoteFont);
             this.BGImage = CommonDataFunctions.GetImageSource(Note.NoteBGColor);
             this.ImageStrokes = Note.ImageStrokes;
             this.IsTrashed = Note.IsTrashed;
