@@ -638,9 +638,10 @@ namespace BelreRio.Controls
                                 //Set item height.
                                 CurItem.SetItemHeight();
 
-                                if (curHeight + CurItem.Height <= PaperHeight)
+                                if (curHeight == 0 || curHeight + CurItem.Height <= PaperHeight)
                                 {
                                     curHeight += CurItem.Height;
+                                    pageCounter = j + 1;
                                 }
                                 else
                                 {
