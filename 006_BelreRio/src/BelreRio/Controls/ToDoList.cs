@@ -105,6 +105,7 @@ namespace BelreRio.Controls
 
         public ToDoList()
         {
+            Strokes = new StrokeCollection();
             InitializeComponent();
             CrumpleImagePath = CommonDataFunctions.CrumpleImagePath;
             this.Loaded += new RoutedEventHandler(ToDoList_Loaded);
@@ -1599,7 +1600,7 @@ namespace BelreRio.Controls
         public static readonly DependencyProperty FontTypeProperty = DependencyProperty.Register("FontType", typeof(FontFamily), typeof(ToDoList), new PropertyMetadata(BelreRio.CommonControls.Common.GetFontResource("Arial")));
         public static readonly DependencyProperty EditingModeProperty = DependencyProperty.Register("EditingMode", typeof(InkCanvasEditingMode), typeof(ToDoList));
         /// <summary>
-        /// As with Strokes, the default DrawingAttributes instance is shared by all controls until
+        /// The default DrawingAttributes instance is shared by all controls until
         /// one sets its own.
         /// </summary>
         public static readonly DependencyProperty DefaultDrawingAttributesProperty = DependencyProperty.Register("DefaultDrawingAttributes", typeof(DrawingAttributes), typeof(ToDoList), new PropertyMetadata(new DrawingAttributes()));
