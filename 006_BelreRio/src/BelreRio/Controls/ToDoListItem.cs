@@ -68,7 +68,7 @@ namespace BelreRio.Controls
             ItemStrokesProperty = DependencyProperty.Register("ItemStrokes", typeof(System.Windows.Ink.StrokeCollection), typeof(ToDoListItem));
             ItemTextProperty = DependencyProperty.Register("ItemText", typeof(string), typeof(ToDoListItem));
             FontTypeProperty = DependencyProperty.Register("FontType", typeof(System.Windows.Media.FontFamily), typeof(ToDoListItem),
-                        new PropertyMetadata(Common.GetFontResource("Arial")));
+                        new PropertyMetadata(Common.GetFontResource("Arial"), OnFontTypeChanged));
             EditingModeProperty = DependencyProperty.Register("EditingMode", typeof(System.Windows.Controls.InkCanvasEditingMode), typeof(ToDoListItem));
             // This single DrawingAttributes instance is the default shared by every item that does
             // not set its own.
@@ -88,7 +88,19 @@ namespace BelreRio.Controls
         public ToDoListItem()
         {
             _objToDoItem = new ToDoItemObject();
+            this.UpdateFontMetrics();
             Loaded += new RoutedEventHandler(ToDoListItem_Loaded);
+        }
+
+        private static void OnFontTypeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            ((ToDoListItem)d).UpdateFontMetrics();
+        }
+
+        private void UpdateFontMetrics()
+        {
+            this.FontBreadth = CommonDataFunctions.GetFontSizeFromName(this.FontType.Source);
+            this.LineSize = CommonDataFunctions.GetLineHeightForTextBox(this.FontType.Source.ToString());
         }
 
         /// <summary>
@@ -144,8 +156,8 @@ namespace BelreRio.Controls
         public FontFamily FontType
         {
             get { return (FontFamily)GetValue(FontTypeProperty); }
-            // Size and line height are recomputed only when the value is set through this
-            // property. Bindings and styles write through SetValue directly and skip this step.
+            // Size and line height are recomputed whenever the value changes, including
+            // through bindings and styles.
             set
             {
                 SetValue(FontTypeProperty, value);
