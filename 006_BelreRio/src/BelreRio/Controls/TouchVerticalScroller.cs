@@ -171,6 +171,7 @@ namespace BelreRio.Controls {
                         _distanceToTravel = currY - newY;
                         _animateAfterRelease = true;
                     }
+                    _selectedItem = SelectedItem1;
                 }
             }
         }
@@ -1030,7 +1031,7 @@ namespace BelreRio.Controls {
             }
             _selectedItem = ItemIndex;
             Point loc = (Point)InternalChildren[SelectedItem].GetValue (ChildTargetLocationProperty);
-            Point target = new Point (_centerOffset, loc.X);
+            Point target = new Point (_centerOffset, loc.Y);
             InternalChildren[SelectedItem].SetValue (ChildTargetLocationProperty, target);
             InternalChildren[SelectedItem].SetValue (ChildLocationProperty, target);
             eventAdjustVisuals.Set ();
@@ -1103,7 +1104,7 @@ namespace BelreRio.Controls {
                             // wrapping around.
                             virtualIndex = InternalChildren.Count - SelectedItem + i;
                         }
-                        childLocY = newLoc.Y + (virtualIndex * ChildSize.Width);
+                        childLocY = newLoc.Y + (virtualIndex * ChildSize.Height);
                         // With scrolling off and an even count, the visible limit is widened by
                         // half a child height to match the half-height centring in
                         // MeasureOverride. It is restored below, so _visibleHeight is unchanged
@@ -1782,12 +1783,12 @@ namespace BelreRio.Controls {
                 loc.Y -= delta;
                 // The edge check depends only on SelectedItem, so it gives the same result on
                 // every loop pass.
-                if (SelectedItem == 0)
+                if (SelectedItem == 0 && InternalChildren.Count > 1)
                 {
                     isMovingLeft = true;
                 }
                 
-                if (SelectedItem == InternalChildren.Count-1)
+                if (SelectedItem == InternalChildren.Count-1 && InternalChildren.Count > 1)
                 {
                     isMovingLeft = false;
                 }
