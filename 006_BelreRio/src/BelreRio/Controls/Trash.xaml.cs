@@ -1036,9 +1036,9 @@ namespace BelreRio.Controls
                     if (item.Content is ControlStructure)
                     {
                         var ctrlStruct = (ControlStructure)item.Content;
-                        // Every entry whose ID matches is re-rendered, including a list with the
-                        // same ID; the cast to NoteObject then yields null for lists.
-                        if (ctrlStruct.ID == ID)
+                        // Every note entry whose ID matches is re-rendered; lists with the same
+                        // ID are skipped.
+                        if (ctrlStruct.ID == ID && ctrlStruct.ObjectInstance is NoteObject)
                         {
                             note = ctrlStruct.ObjectInstance as NoteObject;
                             InkNote inkNote = new InkNote(note);
