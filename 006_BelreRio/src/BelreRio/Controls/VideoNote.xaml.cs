@@ -2315,7 +2315,10 @@ namespace BelreRio.Controls
             catch (Exception ex)
             {
                 // The native window is hidden so the error overlay can be seen above it.
-                vidcap.videoWinforhp.put_Visible(DirectShowLib.OABool.False);
+                if (vidcap.videoWinforhp != null)
+                {
+                    vidcap.videoWinforhp.put_Visible(DirectShowLib.OABool.False);
+                }
                 LorvoVan.Common.ExceptionLogger.AppendToLog(ex);
                 ShowError(ex.Message);
             }
