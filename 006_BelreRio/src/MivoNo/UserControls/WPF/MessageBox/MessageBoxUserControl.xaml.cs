@@ -170,8 +170,8 @@ namespace MivoNo.UserControls.WPF.MessageBox
         private void SetControlButtonVisibility(bool isYesNoDialog, bool allowNegation)
         {
             // In OK mode, Yes and No are always collapsed. In Yes/No mode, OK is collapsed and Yes
-            // is shown. No is made visible only when allowNegation is set; otherwise it keeps its
-            // earlier visibility.
+            // is shown. No is made visible only when allowNegation is set; otherwise it is
+            // collapsed.
             if (!isYesNoDialog)
             {
                 btnOk.Visibility = System.Windows.Visibility.Visible;
@@ -189,6 +189,10 @@ namespace MivoNo.UserControls.WPF.MessageBox
                 if (allowNegation)
                 {
                     btnNo.Visibility = System.Windows.Visibility.Visible;
+                }
+                else
+                {
+                    btnNo.Visibility = System.Windows.Visibility.Collapsed;
                 }
             }
         }
