@@ -276,13 +276,15 @@ namespace MivoNo.UserControls.WPF.Print.Classes
             else if (verticalScalingRequired && horizontalScalingRequired)
             {
                 // Starts with width-only scaling, then GetScalingFactor lowers both factors
-                // together until the scaled height is below the paper height.
+                // together until the scaled height is below the printable height.
                 scaleX = printableAreaWidth / sourceWidth;
                 newWidth = sourceWidth * scaleX;
                 newHeight = newWidth * heightWidthRatio;
                 scaleY = newHeight / sourceHeight;
 
-                GetScalingFactor(sourceHeight, availablePaperHeight, ref scaleX, ref scaleY);
+                GetScalingFactor(sourceHeight, printableAreaHeight, ref scaleX, ref scaleY);
+                newWidth = sourceWidth * scaleX;
+                newHeight = sourceHeight * scaleY;
 
                 posX = (availablePaperWidth - newWidth) / 2;   //// half the reduction to stop at center
                 posY = (availablePaperHeight - newHeight) / 2;   //// half the reduction to stop at center
