@@ -61,13 +61,15 @@ namespace SmartCenter_Hosted_Application
         /// </summary>
         void dt_Elapsed(object sender, System.Timers.ElapsedEventArgs e)
         {
-            if (this.IsVisible)
-            {
-                this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal,
-                       new ThreadStart(UpdateNotesAge));
-                this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal,
-                     new ThreadStart(this.ToDoCount));
-            }
+            this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Normal,
+                   new ThreadStart(delegate
+                   {
+                       if (this.IsVisible)
+                       {
+                           UpdateNotesAge();
+                           this.ToDoCount();
+                       }
+                   }));
         }
 
         private void ToDoCount()
