@@ -430,13 +430,13 @@ namespace SmartCenter_Hosted_Application
                 double tY = (((SelectedElement.RenderTransform as TransformGroup).Children[0] as TranslateTransform).Y);
 
                 // prevent image scaling out of view
-                if (Canvas.GetLeft(SelectedElement) + (1 - scale) * (SelectedElement.RenderSize.Width) / 2 + (-1 * tX * scale) + SelectedElement.RenderSize.Width * scale > 1440)
+                if (Canvas.GetLeft(SelectedElement) + (1 - scale) * (SelectedElement.RenderSize.Width) / 2 + (tX * scale) + SelectedElement.RenderSize.Width * scale > 1440)
                 {
                     // Solves the right-edge test for tX, so that the scaled element's right side
                     // lands exactly on x = 1440 of the board.
                     tX = (1440 - (SelectedElement.RenderSize.Width) * scale - (Canvas.GetLeft(SelectedElement) + (1 - scale) * SelectedElement.RenderSize.Width / 2)) / scale;
                 }
-                else if (Canvas.GetLeft(SelectedElement) + (1 - scale) * SelectedElement.RenderSize.Width / 2 + (-1 * tX * scale) < 0)
+                else if (Canvas.GetLeft(SelectedElement) + (1 - scale) * SelectedElement.RenderSize.Width / 2 + (tX * scale) < 0)
                 {
                     // Solves the left-edge test for tX, so that the scaled left side lands exactly
                     // on x = 0. The division by scale undoes the scale that the translate is
@@ -447,12 +447,12 @@ namespace SmartCenter_Hosted_Application
                 // This is the same bound as for X, applied vertically against a board height of
                 // 816. For example, with height 200, scale 1.5, top 700 and tY 0: 700 + (1 - 1.5)
                 // * 200 / 2 + 300 = 950, which is above 816, so tY is clamped.
-                if (Canvas.GetTop(SelectedElement) + (1 - scale) * (SelectedElement.RenderSize.Height) / 2 + (-1 * tY * scale) + SelectedElement.RenderSize.Height * scale > 816)
+                if (Canvas.GetTop(SelectedElement) + (1 - scale) * (SelectedElement.RenderSize.Height) / 2 + (tY * scale) + SelectedElement.RenderSize.Height * scale > 816)
                 {
                     // Solves for the tY that puts the scaled bottom edge exactly at y = 816.
                     tY = (816 - SelectedElement.RenderSize.Height * scale - (Canvas.GetTop(SelectedElement) + (1 - scale) * SelectedElement.RenderSize.Height / 2)) / scale;
                 }
-                else if (Canvas.GetTop(SelectedElement) + (1 - scale) * SelectedElement.RenderSize.Height / 2 + (-1 * tY * scale) < 0)
+                else if (Canvas.GetTop(SelectedElement) + (1 - scale) * SelectedElement.RenderSize.Height / 2 + (tY * scale) < 0)
                 {
                     // Solves for the tY that puts the scaled top edge exactly at y = 0.
                     tY = 0 - ((Canvas.GetTop(SelectedElement) + (1 - scale) * SelectedElement.RenderSize.Height / 2)) / scale;
