@@ -73,8 +73,8 @@ namespace SmartCenter_Hosted_Application
             try
             {
                 // update Notes create duration every 30 min on  async mode
-                if(this.IsVisible)
-                    this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, (ThreadStart)(() => UpdateNotesAge()));
+                // Elapsed runs on a thread-pool thread, so IsVisible is read on the UI thread.
+                this.Dispatcher.BeginInvoke(DispatcherPriority.Normal, (ThreadStart)(() => { if (this.IsVisible) UpdateNotesAge(); }));
             }
             catch (Exception lException)
             {
@@ -369,6 +369,16 @@ namespace SmartCenter_Hosted_Application
                                 PinUpImg.CreatedDurationText = CommonDataFunctions.GetObjectCreatedDurationOnCorkboard(PinUpImg.ObjectInstance);
                                 PinUpImg.ID = inkNote.Note.NoteID;
                                 PinUpImg.ControlImageSource = inkNote.NoteStrokeImage;
+                                if (inkNote.NoteStrokeImage == null)
+                                {
+                                    if (inkNote.Note.NoteState == NoteObject.NoteType.Handwriting)
+                                    {
+                                        inkNote.Margin = new Thickness(-185, -50, -20, -15);
+                                    }
+                                    inkNote.TransformInk(0, 0.3, 0.3);
+                                    inkNote.UpdateLayout();
+                                    PinUpImg.ControlImageSource = inkNote.NoteStrokeImage = BelreRio.CommonControls.Common.GetBitMapFromVisual(inkNote);
+                                }
                                 cnvDisplay.Children.Add(PinUpImg);
                                 
                                 PinUpImg.RenderTransformOrigin = new Point(0, 1);
