@@ -119,7 +119,8 @@ namespace hp.BRANEREX.UI.Controls
                 }
                 else
                 {
-                    element = ((FrameworkElement)e.OriginalSource).TemplatedParent;
+                    FrameworkElement originalElement = e.OriginalSource as FrameworkElement;
+                    element = originalElement != null ? originalElement.TemplatedParent : null;
                     if (element != null && element.GetType() == typeof(ContentPresenter))
                     {
                         _potentialSelectedItem = ((ContentPresenter)(element)).Content;
@@ -142,6 +143,7 @@ namespace hp.BRANEREX.UI.Controls
 
             // Movement is sampled once per rendered frame between press and release, not through
             // MouseMove.
+            CompositionTarget.Rendering -= this.CompositionTarget_RenderingHandler;
             CompositionTarget.Rendering += this.CompositionTarget_RenderingHandler;
         }
 
@@ -205,6 +207,11 @@ namespace hp.BRANEREX.UI.Controls
         /// <param name="e">The <see cref="System.EventArgs"/> instance containing the event data.</param>
         void CompositionTarget_Rendering(object sender, EventArgs e)
         {
+            if (Mouse.LeftButton == MouseButtonState.Released)
+            {
+                CompositionTarget.Rendering -= this.CompositionTarget_RenderingHandler;
+                return;
+            }
             Point position = Mouse.GetPosition(this);
             Vector difference = _startPosition - position;
             // Either axis over the threshold counts as a drag. With the default 2.0, a 3-pixel
@@ -226,14 +233,14 @@ namespace hp.BRANEREX.UI.Controls
             // marked selected.
             if (Items.Count > 0 && ItemContainerGenerator.Status == System.Windows.Controls.Primitives.GeneratorStatus.NotStarted)
             {
-                ListBoxItem item = Items[this.SelectedIndex] as ListBoxItem;
+                ListBoxItem item = (this.SelectedIndex >= 0 && this.SelectedIndex < Items.Count) ? Items[this.SelectedIndex] as ListBoxItem : null;
                 if (item != null)
                 {
                     item.IsSelected = true;
                     // SelectedItem holds the item's Content, not the ListBoxItem.
                     this.SelectedItem = item.Content;
                     SelectionChangedEventArgs args;
-                    args = new SelectionChangedEventArgs(DirectManipulationListSelector.SelectionChangedEvent, item);
+                    args = new SelectionChangedEventArgs(SelectionChangedEvent, item);
                     args.Source = this;
                     RaiseEvent(args);
                 }
@@ -252,7 +259,7 @@ namespace hp.BRANEREX.UI.Controls
                             item.IsSelected = true;
                             this.SelectedItem = item.Content;
                             SelectionChangedEventArgs args;
-                            args = new SelectionChangedEventArgs(DirectManipulationListSelector.SelectionChangedEvent, SelectedItem);
+                            args = new SelectionChangedEventArgs(SelectionChangedEvent, SelectedItem);
                             args.Source = this;
                             RaiseEvent(args);
                         }
