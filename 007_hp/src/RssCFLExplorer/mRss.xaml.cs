@@ -56,6 +56,8 @@ namespace RssCFLExplorer
 
         private string _TSMsgPath = string.Empty;
 
+        private FileSystemWatcher _RssMsgWatcher = null;
+
         //
         // Constructor
         //
@@ -104,6 +106,7 @@ namespace RssCFLExplorer
             RssMsgWatcher.Created += new FileSystemEventHandler(RssMsgWatcher_Changed);
             RssMsgWatcher.EnableRaisingEvents = true;
             RssMsgWatcher.IncludeSubdirectories = true;
+            _RssMsgWatcher = RssMsgWatcher;
 
             _TSMsgPath = TSMsgPath;
 
