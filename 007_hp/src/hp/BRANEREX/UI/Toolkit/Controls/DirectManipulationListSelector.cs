@@ -136,7 +136,8 @@ namespace hp.BRANEREX.UI.Toolkit.Controls
                 }
                 else
                 {
-                    container = ((FrameworkElement)e.OriginalSource).TemplatedParent;
+                    FrameworkElement originalElement = e.OriginalSource as FrameworkElement;
+                    container = originalElement != null ? originalElement.TemplatedParent : null;
                     if (container != null && container.GetType() == typeof(ContentPresenter))
                     {
                         _potentialSelectedItem = ((ContentPresenter)container).Content;
@@ -155,6 +156,7 @@ namespace hp.BRANEREX.UI.Toolkit.Controls
             _moved = false;
             // Pointer movement is then checked once per rendered frame until release, so a drag
             // past MovementThreshold cancels the tap.
+            CompositionTarget.Rendering -= this.CompositionTarget_RenderingHandler;
             CompositionTarget.Rendering += this.CompositionTarget_RenderingHandler;
         }
 
@@ -201,6 +203,11 @@ namespace hp.BRANEREX.UI.Toolkit.Controls
         
         private void CompositionTarget_Rendering(object sender, EventArgs e)
         {
+          if (Mouse.LeftButton == MouseButtonState.Released)
+          {
+              CompositionTarget.Rendering -= this.CompositionTarget_RenderingHandler;
+              return;
+          }
           Point position = Mouse.GetPosition(this);
           Vector delta = this._startPosition - position;
           // With the default threshold of 2.0, moving 3 device-independent pixels in X or Y counts
