@@ -534,7 +534,7 @@ namespace Ixvevo.SmartCenter.Controls
 
       // Update EditTileControlUI
       var itemsSource = PersonalizeListItemSelector.ItemsSource as ObservableCollection<HostedApplicationInfo>;
-      if (itemsSource != null)
+      if (itemsSource != null && _previousSelectedIndex >= 0)
       {
         EditTileControlUI.CurrentHostedAppInfo = itemsSource[_previousSelectedIndex];
         EditTileControlUI.SetDataContext(EditTileControlUI.CurrentHostedAppInfo.Ams);
