@@ -244,7 +244,8 @@ namespace hp.BRANEREX.UI.Toolkit.Controls
                 }
                 else
                 {
-                    DependencyObject control = ((FrameworkElement)e.OriginalSource).TemplatedParent;
+                    FrameworkElement originalElement = e.OriginalSource as FrameworkElement;
+                    DependencyObject control = originalElement != null ? originalElement.TemplatedParent : null;
                     if (control != null && control.GetType() == typeof(ContentPresenter))
                     {
                         _potentialSelectedItem = ((ContentPresenter)control).Content;
@@ -264,6 +265,7 @@ namespace hp.BRANEREX.UI.Toolkit.Controls
             _moved = false;
 
             // Polls the pointer every frame while the button is down. Removed on release.
+            CompositionTarget.Rendering -= _compositionTargetRenderingHandler;
             CompositionTarget.Rendering += _compositionTargetRenderingHandler;
         }
 
@@ -316,6 +318,12 @@ namespace hp.BRANEREX.UI.Toolkit.Controls
 
         private void CompositionTarget_Rendering(object sender, EventArgs e)
         {
+            // A release outside the control never reaches MouseLeftButtonUp.
+            if (Mouse.LeftButton == MouseButtonState.Released)
+            {
+                CompositionTarget.Rendering -= _compositionTargetRenderingHandler;
+                return;
+            }
             Point current = Mouse.GetPosition(this);
             Vector diff = _startPosition - current;
 
