@@ -128,9 +128,9 @@ namespace IXVEVO.PelnoRex.Library
         {
             var wndHelper = new WindowInteropHelper(window);
 
-            int exStyle = (int)AWINDOWPOS.GetWindowLong(wndHelper.Handle, AWINDOWPOS.GWL_EXSTYLE);
+            int exStyle = AWINDOWPOS.GetWindowLong(wndHelper.Handle, AWINDOWPOS.GWL_EXSTYLE);
 
-            AWINDOWPOS.SetWindowLong(wndHelper.Handle, AWINDOWPOS.GWL_EXSTYLE, exStyle | (int)AWINDOWPOS.WS_EX_TOOLWINDOW);
+            AWINDOWPOS.SetWindowLong(wndHelper.Handle, AWINDOWPOS.GWL_EXSTYLE, exStyle | AWINDOWPOS.WS_EX_TOOLWINDOW);
         }
 
         public event EventHandler<TouchEventArgs> TouchEvent;
@@ -351,7 +351,7 @@ namespace IXVEVO.PelnoRex.Library
             {
                 // This returns 0x00010000 | 0x1 | 0x200 = 0x00010201. Flicks and press-and-hold
                 // are turned off for this window, and the TOUCHUIFORCEOFF bit is set.
-                IntPtr returnval = new IntPtr((uint)(TabletConstants.TABLET_DISABLE_FLICKS | TabletConstants.TABLET_DISABLE_PRESSANDHOLD | TabletConstants.TABLET_DISABLE_TOUCHUIFORCEOFF));
+                IntPtr returnval = new IntPtr(TabletConstants.TABLET_DISABLE_FLICKS | TabletConstants.TABLET_DISABLE_PRESSANDHOLD | TabletConstants.TABLET_DISABLE_TOUCHUIFORCEOFF);
                 handled = true;
                 return returnval;
             }
@@ -364,7 +364,7 @@ namespace IXVEVO.PelnoRex.Library
 
                 // Only a close requested by a restart manager is answered here. A plain shutdown
                 // or logoff without CLOSEAPP falls through to return zero.
-                if (((uint)(IntPtr)lParam & RestartManagerConstants.ENDSESSION_CLOSEAPP) != 0)
+                if (((uint)lParam & RestartManagerConstants.ENDSESSION_CLOSEAPP) != 0)
                 {
                     if (_traceSwitch.TraceInfo)
                     {
@@ -373,7 +373,7 @@ namespace IXVEVO.PelnoRex.Library
                     }
 
                     // A nonzero reply agrees to end the session.
-                    IntPtr returnval = new IntPtr((int)1);
+                    IntPtr returnval = new IntPtr(1);
                     return returnval;
                 }
             }
@@ -384,7 +384,7 @@ namespace IXVEVO.PelnoRex.Library
                     Trace.WriteLine(String.Format("lParam: 0x{0:x}", lParam));
                 }
 
-                if (((uint)(IntPtr)lParam & RestartManagerConstants.ENDSESSION_CLOSEAPP) != 0)
+                if (((uint)lParam & RestartManagerConstants.ENDSESSION_CLOSEAPP) != 0)
                 {
                     if (_traceSwitch.TraceInfo)
                     {

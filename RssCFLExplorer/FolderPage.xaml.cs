@@ -281,7 +281,7 @@ namespace RssCFLExplorer
 				((Window1)Application.Current.MainWindow).ItemSelected = null;
 				((Window1)Application.Current.MainWindow).ItemIndex = 0;
 
-				((Window1)Application.Current.MainWindow).FeedSelected = (IFeed)selectedItem.Feed;
+				((Window1)Application.Current.MainWindow).FeedSelected = selectedItem.Feed;
 				((Window1)Application.Current.MainWindow).FeedIndexSelected = listBox.SelectedIndex;
 
 				Frame LargeViewFrame = ((Window1)Application.Current.MainWindow).TheLargeViewFrame;

@@ -310,8 +310,8 @@ namespace RssCFLExplorer
             {
                 string lrssTitle = value as string;
                 //Trim
-                string t1 = lrssTitle.TrimStart((char[])null);
-                string t2 = t1.TrimEnd((char[])null);
+                string t1 = lrssTitle.TrimStart(null);
+                string t2 = t1.TrimEnd(null);
                 return t2;
 
             }

@@ -284,7 +284,7 @@ namespace hp.BRANEREX.UI.Toolkit.Controls
         public double MovementThreshold
         {
             get { return (double)GetValue(MovementThresholdProperty); }
-            set { SetValue(MovementThresholdProperty, (double)value); }
+            set { SetValue(MovementThresholdProperty, value); }
         }
 
         public object SelectedItem
@@ -296,7 +296,7 @@ namespace hp.BRANEREX.UI.Toolkit.Controls
         public int SelectedIndex
         {
             get { return (int)GetValue(SelectedIndexProperty); }
-            set { SetValue(SelectedIndexProperty, (int)value); }
+            set { SetValue(SelectedIndexProperty, value); }
         }
 
         private static void OnSelectedIndexChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)

@@ -80,7 +80,7 @@ namespace hp.BRANEREX.UI.Toolkit.Controls
                 SP.spinnerScrollPanel.Children.Clear();
                 for (int i = 0; i < newValue.Count; i++)
                 {
-                    SP.spinnerScrollPanel.Children.Add(newValue[i] as SpinnerItem);
+                    SP.spinnerScrollPanel.Children.Add(newValue[i]);
                 }
             }
         }

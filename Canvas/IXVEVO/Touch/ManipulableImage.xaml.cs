@@ -212,8 +212,8 @@ namespace IXVEVO.Touch
             {
                 TagIcon ti = new TagIcon(Tags[x], true);
                 ti.Margin = new Thickness(0, 2, 0, 2);
-                ((TagIcon)ti).DeleteBtn.Click += new RoutedEventHandler(DeleteBtn_Click);
-                TagsPanel.Children.Add((UIElement)ti);
+                ti.DeleteBtn.Click += new RoutedEventHandler(DeleteBtn_Click);
+                TagsPanel.Children.Add(ti);
                 x++;
             }
         }
@@ -248,9 +248,9 @@ namespace IXVEVO.Touch
             if ((bool)TagButton.IsChecked)
             {
                 TagIcon ti = new TagIcon(tag, true);
-                ((TagIcon)ti).DeleteBtn.Click += new RoutedEventHandler(DeleteBtn_Click);
+                ti.DeleteBtn.Click += new RoutedEventHandler(DeleteBtn_Click);
                 ti.Margin = new Thickness(0, 2, 0, 2);
-                TagsPanel.Children.Add((UIElement)ti);
+                TagsPanel.Children.Add(ti);
             }
         }
 
@@ -314,7 +314,7 @@ namespace IXVEVO.Touch
                 this.Tags = newtags;
                 if ((bool)TagButton.IsChecked)
                 {
-                    TagsPanel.Children.Remove((UIElement)TagIconToRemove);
+                    TagsPanel.Children.Remove(TagIconToRemove);
                 }
 
                 // The tag is also removed from the file itself, not only from this control.
@@ -375,7 +375,7 @@ namespace IXVEVO.Touch
             mid.X = this.X;
             mid.Y = this.Y;
             mid.Z = this.Z;
-            return (object)mid;
+            return mid;
         }
 
         public override void InitializeFromData(object dataobj)

@@ -75,8 +75,8 @@ namespace BelreRio.Controls
             PaletteImageElement.Source = bmi;
             // The element is sized to the image's width and height, so element coordinates map
             // straight onto bitmap pixels when sampling.
-            PaletteImageElement.SetValue(FrameworkElement.WidthProperty, (double)bmi.Width);
-            PaletteImageElement.SetValue(FrameworkElement.HeightProperty, (double)bmi.Height);
+            PaletteImageElement.SetValue(FrameworkElement.WidthProperty, bmi.Width);
+            PaletteImageElement.SetValue(FrameworkElement.HeightProperty, bmi.Height);
 
 
             txtTitle.GotFocus += new RoutedEventHandler(txtTitle_GotFocus);

@@ -791,7 +791,7 @@ namespace BelreRio.Controls
             if (this.NoteType == NoteObject.NoteType.Preview)
             {
                 this.AudioTimeHeading = this.FindResource("Note_AudioTimeHeading").ToString();
-                TimeSpan audioduration = (TimeSpan)this.Note.AudioDuration;
+                TimeSpan audioduration = this.Note.AudioDuration;
                 // TimeSpan.ToString gives "hh:mm:ss" followed by any fraction, so the first eight
                 // characters keep whole seconds: 00:01:05.5 becomes "00:01:05". Durations of a day
                 // or more start with "d." and do not fit this pattern.
@@ -966,7 +966,7 @@ namespace BelreRio.Controls
                 if (this.NoteType == NoteObject.NoteType.Preview)
                 {
                     this.AudioTimeHeading = this.FindResource("Note_AudioTimeHeading").ToString();
-                    TimeSpan audioduration = (TimeSpan)this.Note.AudioDuration;
+                    TimeSpan audioduration = this.Note.AudioDuration;
                     this.AudioTimeText = audioduration.ToString().Substring(0, 8);
                 }
                 this.NoteCreatedDurationText = CommonDataFunctions.GetObjectCreatedDurationOnCorkboard(Note);

@@ -855,7 +855,7 @@ namespace BelreRio.Controls
                         }
                         catch { }
 
-                        sldrVideoSlider.Maximum = (double)tsVideoTime.Ticks;
+                        sldrVideoSlider.Maximum = tsVideoTime.Ticks;
                         lblVideoTime.Content = tsVideoTime.ToString().Substring(0, 8);
                         uc_FileBrowser.Close();
                         GetVideoReviewText();
@@ -2373,7 +2373,7 @@ namespace BelreRio.Controls
                 // The difference between the recorded end and start times becomes the slider
                 // maximum and the time label. For example, 45.3 s shows as "00:00:45".
                 tsVideoTime = vidcap.RecordingEndTime.Subtract(vidcap.RecordingStarttime);
-                sldrVideoSlider.Maximum = (double)tsVideoTime.Ticks;
+                sldrVideoSlider.Maximum = tsVideoTime.Ticks;
                 lblVideoTime.Content = tsVideoTime.ToString().Substring(0, 8);
                 grdCancelDoneBtnContainer.IsEnabled = true;
                 chk3Sec.IsEnabled = true;

@@ -769,14 +769,14 @@ namespace MivoNo.UserControls.WPF.Print.Classes
                         // first page. For example, pages 2–4 of a document that now yields 2 pages
                         // become 2–3, and later pages shift up by one. The names are compared
                         // case-insensitively.
-                        int oldIndex = this.printContentCollection.IndexOf((PrintContent)(from PrintContent p in this.printContentCollection where p.ParentFlowDocument.ToUpperInvariant() == flowDocumentName.ToUpperInvariant() select p).First<PrintContent>());
+                        int oldIndex = this.printContentCollection.IndexOf((from PrintContent p in this.printContentCollection where p.ParentFlowDocument.ToUpperInvariant() == flowDocumentName.ToUpperInvariant() select p).First<PrintContent>());
                         this.printContentCollection.RemoveAll((PrintContent p) => p.ParentFlowDocument.ToUpperInvariant() == flowDocumentName.ToUpperInvariant());
                         this.printContentCollection.InsertRange(oldIndex, newPrintContentCollection);
 
                         List<PreviewContent> previewBuffer = new List<PreviewContent>(nativePrintSupport.PreviewImageCollection);
                         // The preview list gets the same block replacement, so previews and print
                         // contents stay aligned page for page.
-                        oldIndex = previewBuffer.IndexOf((PreviewContent)(from PreviewContent p in previewBuffer where p.ParentFlowDocument.ToUpperInvariant() == flowDocumentName.ToUpperInvariant() select p).First<PreviewContent>());
+                        oldIndex = previewBuffer.IndexOf((from PreviewContent p in previewBuffer where p.ParentFlowDocument.ToUpperInvariant() == flowDocumentName.ToUpperInvariant() select p).First<PreviewContent>());
                         previewBuffer.RemoveAll((PreviewContent p) => p.ParentFlowDocument.ToUpperInvariant() == flowDocumentName.ToUpperInvariant());
                         previewBuffer.InsertRange(oldIndex, previewTempCollection);
 

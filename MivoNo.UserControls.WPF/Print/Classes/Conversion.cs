@@ -553,7 +553,7 @@ namespace MivoNo.UserControls.WPF.Print.Classes
 
             // Orientation is always written, and it is Portrait unless landscape is selected.
             printTicket.PageOrientation = (nativePrintSupport.IsOrientationLandscape) ?
-                (PageOrientation?)PageOrientation.Landscape : (PageOrientation?)PageOrientation.Portrait;
+                PageOrientation.Landscape : PageOrientation.Portrait;
 
             return printTicket;
         }

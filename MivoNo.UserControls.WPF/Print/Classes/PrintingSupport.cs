@@ -54,7 +54,7 @@ namespace MivoNo.UserControls.WPF.Print.Classes
 
             // FlowDocument implements IDocumentPaginatorSource, so this cast does not give null
             // for a non-null document.
-            IDocumentPaginatorSource idpSource = flowDocument as IDocumentPaginatorSource;
+            IDocumentPaginatorSource idpSource = flowDocument;
             DocumentPaginator paginator = idpSource.DocumentPaginator;
             paginator = new PrintAppDocumentPaginator(paginator, new Size(flowDocument.PageWidth, flowDocument.PageHeight), new Size(printableAreaWidth, printableAreaHeight));
 
@@ -315,10 +315,10 @@ namespace MivoNo.UserControls.WPF.Print.Classes
             // The scale is baked into the bitmap's pixels, so the rectangle drawn below uses the
             // scaled size rather than the source size.
             trnsfBitmap.BeginInit();
-            trnsfBitmap.Source = bmpImage as BitmapSource;
-            trnsfBitmap.Transform = trnsGroup as System.Windows.Media.Transform;
+            trnsfBitmap.Source = bmpImage;
+            trnsfBitmap.Transform = trnsGroup;
             trnsfBitmap.EndInit();
-            imgBrush.ImageSource = (ImageSource)trnsfBitmap;
+            imgBrush.ImageSource = trnsfBitmap;
             // Stretch.None with centre alignment draws the bitmap at its own size in the middle of
             // the rectangle instead of stretching it to fill.
             imgBrush.Stretch = Stretch.None;

@@ -657,7 +657,7 @@ namespace BelreRio.DAL.Common
         {
             if (xeleNode != null)
             {
-                XmlElementEx xTag = (XmlElementEx)xeleNode;
+                XmlElementEx xTag = xeleNode;
                 return xTag.CheckTagExists(TagName);
 
             }
@@ -668,7 +668,7 @@ namespace BelreRio.DAL.Common
         {
             if (xeleNode != null)
             {
-                XmlElementEx xTag = (XmlElementEx)xeleNode;
+                XmlElementEx xTag = xeleNode;
                 return xTag.CheckTagExists(TagName);
 
             }
