@@ -668,7 +668,7 @@ namespace BelreRio.DAL.Notes
                 XmlElement userElem = doc.DocumentElement;
                 // User 1001 is a fixed id. All recent notes are stored under it regardless of who
                 // is logged on.
-                userElem = (XmlElement)rootElem.SelectSingleNode("/DataRoot/User[@Id='" + 1001 + "']");
+                userElem = (XmlElement)rootElem.SelectSingleNode("/DataRoot/User[@Id='" + CommonDataFunctions.familyID + "']");
 
                 if (userElem == null)
                 {
@@ -1456,7 +1456,7 @@ namespace BelreRio.DAL.Notes
                         // The recent-items file must exist here. A null document throws, is
                         // logged, and gives false even though the note is already deleted from the
                         // notes file.
-                        userElem = (XmlElement)rootElem.SelectSingleNode("/DataRoot/User[@Id='" + 1001 + "']");
+                        userElem = (XmlElement)rootElem.SelectSingleNode("/DataRoot/User[@Id='" + CommonDataFunctions.familyID + "']");
                         XmlElement objectElem = doc.DocumentElement;
                         // Matches an Object with this id and type "Notes" under any User. Removal
                         // then uses user 1001's element as the parent, which must be where it
@@ -1569,7 +1569,7 @@ namespace BelreRio.DAL.Notes
 
                         XmlElement rootElem = doc.DocumentElement;
                         XmlElement userElem = doc.DocumentElement;
-                        userElem = (XmlElement)rootElem.SelectSingleNode("/DataRoot/User[@Id='" + 1001 + "']");
+                        userElem = (XmlElement)rootElem.SelectSingleNode("/DataRoot/User[@Id='" + CommonDataFunctions.familyID + "']");
                         XmlElement objectElem = doc.DocumentElement;
                         objectElem = (XmlElement)rootElem.SelectSingleNode("/DataRoot/User/Object[@id='" + NoteId + "'and @type='Notes']");
 

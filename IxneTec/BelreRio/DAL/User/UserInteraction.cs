@@ -629,7 +629,7 @@ namespace BelreRio.DAL.User
                     if (element.GetAttribute("IsSelected").ToString() == "true" ||
                         (common.CheckTagExists("IsSelected", DeleteHelper) && string.Equals(DeleteHelper.GetFirstElementByTagName("IsSelected").InnerText, "true", StringComparison.OrdinalIgnoreCase)))
                     {
-                        XmlElement rootUser = (XmlElement)root.SelectSingleNode(@"/DataRoot/User[@Id='" + 1001 + @"']");
+                        XmlElement rootUser = (XmlElement)root.SelectSingleNode(@"/DataRoot/User[@Id='" + CommonDataFunctions.familyID + @"']");
                         rootUser.SetAttribute("IsSelected", "true");
                         XmlElementEx RootHelper = new XmlElementEx(rootUser);
                         if (common.CheckTagExists("IsSelected", RootHelper))
