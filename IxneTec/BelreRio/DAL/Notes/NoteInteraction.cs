@@ -2093,11 +2093,11 @@ namespace BelreRio.DAL.Notes
         {
             try
             {
-                XmlDocument xdocAssignedUsers = common.LoadXMLFile(CommonDataFunctions.NotesFile);
+                XmlDocument xdocNotes = common.LoadXMLFile(CommonDataFunctions.NotesFile);
 
-                if (xdocAssignedUsers != null)
+                if (xdocNotes != null)
                 {
-                    XmlElement Xroot = xdocAssignedUsers.DocumentElement;
+                    XmlElement Xroot = xdocNotes.DocumentElement;
                     XmlNodeList xList = Xroot.SelectNodes("/DataRoot/Note");
                     for (int i = 0; i < xList.Count; i++)
                     {
@@ -2111,8 +2111,8 @@ namespace BelreRio.DAL.Notes
                                 {
                                     //Delete from the notes file
                                     Xroot.RemoveChild(xList[i]);
-                                    xdocAssignedUsers.Save(CommonDataFunctions.NotesFile);
-                                    xmlNotesDocument = xdocAssignedUsers;
+                                    xdocNotes.Save(CommonDataFunctions.NotesFile);
+                                    xmlNotesDocument = xdocNotes;
                                 }
                             }
                         }
