@@ -42,13 +42,22 @@ namespace PhotoCanvas.Workers
 
         #endregion Constructors
 
-        #region Methods (3)
+        #region Methods (4)
 
         // Public Methods (2) 
 
         public void InitializeImage(Image img, string filename, int decodePixelWidth)
         {
-            Task task = new Task(img, filename, decodePixelWidth);
+            Enqueue(new Task(img, filename, decodePixelWidth));
+        }
+        public void InitializeImage(Image img, string filename)
+        {
+            Enqueue(new Task(img, filename));
+        }
+        // Private Methods (2) 
+
+        private void Enqueue(Task task)
+        {
             lock (SyncRoot)
             {
                 UpdateTasks.Enqueue(task);
@@ -62,21 +71,6 @@ namespace PhotoCanvas.Workers
                 }
             }
         }
-        public void InitializeImage(Image img, string filename)
-        {
-            Task task = new Task(img, filename);
-            lock (SyncRoot)
-            {
-                UpdateTasks.Enqueue(task);
-                if (!Working)
-                {
-                    Working = true;
-                    ImageThread = new Thread(new ThreadStart(StartWorking));
-                    ImageThread.Start();
-                }
-            }
-        }
-        // Private Methods (1) 
 
         private void StartWorking()
         {
