@@ -161,8 +161,9 @@ namespace BelreRio.Controls
             set
             {
                 SetValue(FontTypeProperty, value);
-                this.FontBreadth = CommonDataFunctions.GetFontSizeFromName(this.FontType.Source);
-                this.LineSize = CommonDataFunctions.GetLineHeightForTextBox(this.FontType.Source.ToString());
+                // Setting the value it already holds raises no change, as when an item is copied
+                // with the default font, so the metrics are computed here too.
+                this.UpdateFontMetrics();
             }
         }
 
