@@ -166,23 +166,7 @@ namespace SmartCenter_Hosted_Application
                             PinUpImg.ObjectInstance = inkNote.Note;
                             PinUpImg.CreatedDurationText = CommonDataFunctions.GetObjectCreatedDurationOnCorkboard(PinUpImg.ObjectInstance);
                             PinUpImg.ID = inkNote.Note.NoteID;
-                            PinUpImg.ControlImageSource = inkNote.NoteStrokeImage;
-                            // When no stroke image is cached, the ink is scaled down and rendered
-                            // to a bitmap. The bitmap is stored back on the note so later calls
-                            // reuse it.
-                            if (inkNote.NoteStrokeImage == null)
-                            {
-
-                                if (inkNote.Note.NoteState == NoteObject.NoteType.Handwriting)
-                                {
-                                    // Handwriting notes get negative margins before the snapshot
-                                    // so the bitmap is cropped to the ink area.
-                                    inkNote.Margin = new Thickness(-185, -50, -20, -15);
-                                }
-                                inkNote.TransformInk(0, 0.3, 0.3);
-                                inkNote.UpdateLayout();
-                                PinUpImg.ControlImageSource = inkNote.NoteStrokeImage = BelreRio.CommonControls.Common.GetBitMapFromVisual(inkNote);
-                            }
+                            PinUpImg.ControlImageSource = GetStrokeImage(inkNote);
                             cnvDisplay.Children.Add(PinUpImg);
 
                             int innerLeftMargin = 10;
@@ -231,6 +215,27 @@ namespace SmartCenter_Hosted_Application
             {
                 ExceptionLogger.AppendToLog(lException);
             }
+        }
+
+        /// <summary>
+        /// The note's cached stroke image. When none is cached, the ink is scaled down and rendered
+        /// to a bitmap, which is stored back on the note so later calls reuse it.
+        /// </summary>
+        private static ImageSource GetStrokeImage(InkNote inkNote)
+        {
+            if (inkNote.NoteStrokeImage == null)
+            {
+                if (inkNote.Note.NoteState == NoteObject.NoteType.Handwriting)
+                {
+                    // Handwriting notes get negative margins before the snapshot
+                    // so the bitmap is cropped to the ink area.
+                    inkNote.Margin = new Thickness(-185, -50, -20, -15);
+                }
+                inkNote.TransformInk(0, 0.3, 0.3);
+                inkNote.UpdateLayout();
+                inkNote.NoteStrokeImage = BelreRio.CommonControls.Common.GetBitMapFromVisual(inkNote);
+            }
+            return inkNote.NoteStrokeImage;
         }
 
         public TransformGroup TransformInk(double angle, double XScale, double YScale)
@@ -368,17 +373,7 @@ namespace SmartCenter_Hosted_Application
                                 PinUpImg.ObjectInstance = inkNote.Note;
                                 PinUpImg.CreatedDurationText = CommonDataFunctions.GetObjectCreatedDurationOnCorkboard(PinUpImg.ObjectInstance);
                                 PinUpImg.ID = inkNote.Note.NoteID;
-                                PinUpImg.ControlImageSource = inkNote.NoteStrokeImage;
-                                if (inkNote.NoteStrokeImage == null)
-                                {
-                                    if (inkNote.Note.NoteState == NoteObject.NoteType.Handwriting)
-                                    {
-                                        inkNote.Margin = new Thickness(-185, -50, -20, -15);
-                                    }
-                                    inkNote.TransformInk(0, 0.3, 0.3);
-                                    inkNote.UpdateLayout();
-                                    PinUpImg.ControlImageSource = inkNote.NoteStrokeImage = BelreRio.CommonControls.Common.GetBitMapFromVisual(inkNote);
-                                }
+                                PinUpImg.ControlImageSource = GetStrokeImage(inkNote);
                                 cnvDisplay.Children.Add(PinUpImg);
                                 
                                 PinUpImg.RenderTransformOrigin = new Point(0, 1);
