@@ -140,6 +140,8 @@ namespace IXVEVO.Touch
 
             this.Tags = tags;
             this.Filename = fname;
+            // No loader is handed in here, so this image gets a worker of its own.
+            this.ImageLoader = new ImageWorker();
             this.GenerateOriginalSource();
         }
 
