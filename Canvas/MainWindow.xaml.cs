@@ -275,20 +275,17 @@ namespace PhotoCanvas
 
         private void WTSSession_WTS_Event(object sender, EventArgs e)
         {
-            // Kills the first running sync process. If Kill throws, the whole handler re-runs
-            // until a kill succeeds or no such process is found.
+            // Kills the first running sync process. If Kill throws (the process has ended, or
+            // belongs to another session), the handler goes on without it.
             Process[] dbProcessList = Process.GetProcessesByName("CanvasDatabaseSync");
             if (dbProcessList.Length > 0)
             {
-                // There was an error, loop back to start
                 try
                 {
                     dbProcessList[0].Kill();
                 }
                 catch
                 {
-                    WTSSession_WTS_Event(sender, e);
-                    return;
                 }
             }
             // The new worker replaces the field, but the selectors still keep the fetcher assigned
@@ -386,6 +383,8 @@ namespace PhotoCanvas
         private void PlaceImageRandomly(object sender, RoutedEventArgs e)
         {
             ManipulableControl control = (ManipulableControl)sender;
+            // Placed once: a pooled image is loaded again on its next use.
+            control.Loaded -= new RoutedEventHandler(PlaceImageRandomly);
             try
             {
                 // The seed mixes the clock with the current top Z index, so images added within
@@ -423,6 +422,7 @@ namespace PhotoCanvas
         void Image_AnimatedLoad(object sender, RoutedEventArgs e)
         {
             ManipulableControl control = (ManipulableControl)sender;
+            control.Loaded -= new RoutedEventHandler(Image_AnimatedLoad);
             control.X = AppGrid.ActualWidth / 2 - control.ScaledWidth / 2;
             control.Y = -control.ScaledHeight * 2;
             control.Angle = 0;
@@ -595,6 +595,7 @@ namespace PhotoCanvas
         void DraggedInImage_Loaded(object sender, RoutedEventArgs e)
         {
             ManipulableImage image = (ManipulableImage)sender;
+            image.Loaded -= new RoutedEventHandler(DraggedInImage_Loaded);
             // Centers the image under the pointer.
             image.ScaledX = Mouse.GetPosition(AppGrid).X - image.ScaledWidth / 2;
             image.ScaledY = Mouse.GetPosition(AppGrid).Y - image.ScaledHeight / 2;
@@ -789,9 +790,11 @@ namespace PhotoCanvas
                 string[] tags = DatabaseUpdateWorker.DBGetAllTags();
                 for (int i = 0; i < tags.Length;i++)
                     tags[i] = ((string)Application.Current.Resources["strTagAsVoice"]) //"Tag as"
-                        + " " + Regex.Replace(tags[i].ToString(), @"\W* *", ""); // Strip symbols
+                        + " " + tags[i].Replace("\"", ""); // Strip quotes, as for a new tag
 
 
+                // A listener from an earlier dragging layout is stopped before it is replaced.
+                UninitializeVoice();
                 SpeechCommandListener = new SpeechSupport();
 
                 SpeechCommandListener.InitializeSpeech();
@@ -920,8 +923,9 @@ namespace PhotoCanvas
             {
                 try
                 {
+                    // The save worker tags and adds the collage once it is written, under the
+                    // name it was written to.
                     SavePicBoardImage(fileName);
-                    TagAndAddNewCollage(fileName);
                     TouchUI.AddTagsBtn.IsChecked = isTagsBtnChecked;
                 }
                 catch { }
@@ -932,8 +936,8 @@ namespace PhotoCanvas
         {
             new Thread(delegate()
             {
-                // Waits half a second, presumably for the file write on the other thread. Any
-                // failure reschedules the whole step again with no limit.
+                // Runs once the collage is written. Waits half a second, then any failure
+                // reschedules the whole step again with no limit.
                 Thread.Sleep(500);
                 Dispatcher.BeginInvoke(new ThreadStart(delegate()
                     {
@@ -999,7 +1003,7 @@ namespace PhotoCanvas
 
                 if (SpeechEnabled && SpeechCommandListener != null)
                 {
-                    string[] names = { (string)Application.Current.Resources["strTagAsVoice"] + " " + TouchUI.TagAdderSelector.NewTagTextbox.Text.Replace("\"", "") };
+                    string[] names = { (string)Application.Current.Resources["strTagAsVoice"] + " " + text.Replace("\"", "") };
                     SpeechCommandListener.UpdateSpeechGrammar(names, true);
                 }
                 TouchUI.TagAdderSelector.NewTagTextbox.Text = "";
@@ -1880,6 +1884,7 @@ namespace PhotoCanvas
                         stream.Close();
                     }
                 }
+                TagAndAddNewCollage(fname);
             }).Start();
             #endregion Write Bitmap to file    
         }
