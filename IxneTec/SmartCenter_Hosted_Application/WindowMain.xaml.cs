@@ -210,7 +210,6 @@ namespace SmartCenter_Hosted_Application {
             {
                 if (Touch1ID != 0 && Touch2ID != 0)
                 {
-                    isMouseMoveOn = false;
                     objTouchClass = new IXVEVO.PelnoRex.Library.SCHelpers.TouchClass();
                     objTouchClass.State = IXVEVO.PelnoRex.Library.SCHelpers.TouchState.Up;
                     objTouchClass.FirstPoint = Touch1;
@@ -221,6 +220,7 @@ namespace SmartCenter_Hosted_Application {
                 if (Touch1ID == 0 && Touch2ID == 0)
                     this.Dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, (System.Threading.ThreadStart)SetMultitouchStaus);
                 Touch1ID = 0; Touch2ID = 0;
+                isMouseMoveOn = false;
             }
             catch (Exception ex)
             {
