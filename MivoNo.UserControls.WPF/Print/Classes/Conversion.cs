@@ -203,20 +203,20 @@ namespace MivoNo.UserControls.WPF.Print.Classes
             {
                 preferences.PrintQuality = nativePrintSupport.PrintQualityCollection.ElementAtOrDefault<OutputQuality>(nativePrintSupport.SelectedPrintQualityIndex);
             }
-            // Two-sided printing pairs portrait with short-edge binding and landscape with
-            // long-edge binding. If neither orientation flag is set, both orientation and
+            // Two-sided printing pairs portrait with long-edge binding and landscape with
+            // short-edge binding. If neither orientation flag is set, both orientation and
             // duplexing keep their defaults.
             if (nativePrintSupport.IsPrintingDuplex)
             {
                 if (nativePrintSupport.IsOrientationPortrait)
                 {
                     preferences.PrintOrientation = PageOrientation.Portrait;
-                    preferences.Duplexing = Duplexing.TwoSidedShortEdge;
+                    preferences.Duplexing = Duplexing.TwoSidedLongEdge;
                 }
                 else if (nativePrintSupport.IsOrientationLandscape)
                 {
                     preferences.PrintOrientation = PageOrientation.Landscape;
-                    preferences.Duplexing = Duplexing.TwoSidedLongEdge;
+                    preferences.Duplexing = Duplexing.TwoSidedShortEdge;
                 }
             }
             else
