@@ -850,11 +850,16 @@ namespace BelreRio.Controls {
             // _horizontalThresholdMet.
             if (_allowScrolling)
             {
+                double firstChildY = 0;
                 foreach (UIElement child in InternalChildren)
                 {
 
                     Point loc = (Point)child.GetValue (ChildTargetLocationProperty);
                     loc.Y = loc.Y + (e.GetPosition (this).Y - _previousLoc.Y);
+                    // The limit is checked on the first child's position, and every child
+                    // takes the same shift, so the spacing is kept.
+                    if (child == InternalChildren[0])
+                        firstChildY = loc.Y;
                     if (RespondToHorizontalMotion && child == _itemOver)
                     {
                         if ((Math.Abs (_horizontalDistanceTraveled) >= HorizontalMotionThreshold || _horizontalThresholdMet) && Math.Abs (_horizontalDistanceTraveled) < _maxHorizontalDistance)
@@ -873,9 +878,9 @@ namespace BelreRio.Controls {
                     }
                     double Temploc2 = 0;
 
-                    Temploc2 = loc.Y;
+                    Temploc2 = firstChildY;
                     CheckScrollingLimit (ref Temploc2, true);
-                    loc.Y = Temploc2;
+                    loc.Y += Temploc2 - firstChildY;
                     child.SetValue (ChildTargetLocationProperty, loc);
 
                     eventAdjustVisuals.Set ();
@@ -963,11 +968,16 @@ namespace BelreRio.Controls {
             }
             if (_allowScrolling)
             {
+                double firstChildY = 0;
                 foreach (UIElement child in InternalChildren)
                 {
 
                     Point loc = (Point)child.GetValue (ChildTargetLocationProperty);
                     loc.Y = loc.Y + (e.GetPosition (this).Y - _previousLoc.Y);
+                    // The limit is checked on the first child's position, and every child
+                    // takes the same shift, so the spacing is kept.
+                    if (child == InternalChildren[0])
+                        firstChildY = loc.Y;
                     if (RespondToHorizontalMotion && child == _itemOver)
                     {
                         if ((Math.Abs (_horizontalDistanceTraveled) >= HorizontalMotionThreshold || _horizontalThresholdMet) && Math.Abs (_horizontalDistanceTraveled) < _maxHorizontalDistance)
@@ -986,9 +996,9 @@ namespace BelreRio.Controls {
                     }
                     double Temploc2 = 0;
                   
-                    Temploc2 = loc.Y;
+                    Temploc2 = firstChildY;
                     CheckScrollingLimit (ref Temploc2,true);
-                        loc.Y = Temploc2;                    
+                        loc.Y += Temploc2 - firstChildY;
                         child.SetValue (ChildTargetLocationProperty, loc);
                    
                     eventAdjustVisuals.Set ();
@@ -1197,11 +1207,11 @@ namespace BelreRio.Controls {
                 }
                 TotalScrollableHeight = (TotalScrollableHeight - VerticalScrollBarrier);
                 Point ChildLoc = (Point)InternalChildren[LeftMostIndex].GetValue (ChildLocationProperty);
-                // Drag path: totalDisplacement arrives as a child's new Y. Dragging down (_speed >
-                // 0) past 5 px beyond the top pins it to 10. Dragging up (_speed < 0) far enough
-                // that content plus VerticaloffSet would end above the panel bottom pins it either
-                // so the content ends 10 px inside the bottom, or at 0 when the content is not
-                // taller than the desired height.
+                // Drag path: totalDisplacement arrives as the first child's new Y. Dragging down
+                // (_speed > 0) past 5 px beyond the top pins it to 10. Dragging up (_speed < 0) far
+                // enough that content plus VerticaloffSet would end above the panel bottom pins it
+                // either so the content ends 10 px inside the bottom, or at 0 when the content is
+                // not taller than the desired height.
                 if (resetDisplacement==true)
                 {
                     if (ChildLoc.Y + (totalDisplacement) - 5 > 0 && _speed>0)
