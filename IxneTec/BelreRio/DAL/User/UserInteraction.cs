@@ -335,7 +335,6 @@ namespace BelreRio.DAL.User
                                 objUser.CalendarUserPassword = string.Empty;
                                 objUser.CalendarProvider = string.Empty;
                                 objUser.CalendarPort = string.Empty;
-                                objUser.IsSameAsInternetCalendar = false;
                             }
 
                             if (!blnNoteEmailSettingFound)
