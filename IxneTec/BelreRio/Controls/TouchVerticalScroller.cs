@@ -850,16 +850,12 @@ namespace BelreRio.Controls {
             // _horizontalThresholdMet.
             if (_allowScrolling)
             {
-                double firstChildY = 0;
+                double shift = 0;
                 foreach (UIElement child in InternalChildren)
                 {
 
                     Point loc = (Point)child.GetValue (ChildTargetLocationProperty);
                     loc.Y = loc.Y + (e.GetPosition (this).Y - _previousLoc.Y);
-                    // The limit is checked on the first child's position, and every child
-                    // takes the same shift, so the spacing is kept.
-                    if (child == InternalChildren[0])
-                        firstChildY = loc.Y;
                     if (RespondToHorizontalMotion && child == _itemOver)
                     {
                         if ((Math.Abs (_horizontalDistanceTraveled) >= HorizontalMotionThreshold || _horizontalThresholdMet) && Math.Abs (_horizontalDistanceTraveled) < _maxHorizontalDistance)
@@ -876,11 +872,15 @@ namespace BelreRio.Controls {
                     {
                         loc.X = 0;
                     }
-                    double Temploc2 = 0;
-
-                    Temploc2 = firstChildY;
-                    CheckScrollingLimit (ref Temploc2, true);
-                    loc.Y += Temploc2 - firstChildY;
+                    // The limit is checked once, on the first child's position, and every child
+                    // takes the same shift, so the spacing is kept.
+                    if (child == InternalChildren[0])
+                    {
+                        double Temploc2 = loc.Y;
+                        CheckScrollingLimit (ref Temploc2, true);
+                        shift = Temploc2 - loc.Y;
+                    }
+                    loc.Y += shift;
                     child.SetValue (ChildTargetLocationProperty, loc);
 
                     eventAdjustVisuals.Set ();
@@ -968,16 +968,12 @@ namespace BelreRio.Controls {
             }
             if (_allowScrolling)
             {
-                double firstChildY = 0;
+                double shift = 0;
                 foreach (UIElement child in InternalChildren)
                 {
 
                     Point loc = (Point)child.GetValue (ChildTargetLocationProperty);
                     loc.Y = loc.Y + (e.GetPosition (this).Y - _previousLoc.Y);
-                    // The limit is checked on the first child's position, and every child
-                    // takes the same shift, so the spacing is kept.
-                    if (child == InternalChildren[0])
-                        firstChildY = loc.Y;
                     if (RespondToHorizontalMotion && child == _itemOver)
                     {
                         if ((Math.Abs (_horizontalDistanceTraveled) >= HorizontalMotionThreshold || _horizontalThresholdMet) && Math.Abs (_horizontalDistanceTraveled) < _maxHorizontalDistance)
@@ -994,11 +990,15 @@ namespace BelreRio.Controls {
                     {
                         loc.X = 0;
                     }
-                    double Temploc2 = 0;
-                  
-                    Temploc2 = firstChildY;
-                    CheckScrollingLimit (ref Temploc2,true);
-                        loc.Y += Temploc2 - firstChildY;
+                    // The limit is checked once, on the first child's position, and every child
+                    // takes the same shift, so the spacing is kept.
+                    if (child == InternalChildren[0])
+                    {
+                        double Temploc2 = loc.Y;
+                        CheckScrollingLimit (ref Temploc2,true);
+                        shift = Temploc2 - loc.Y;
+                    }
+                        loc.Y += shift;
                         child.SetValue (ChildTargetLocationProperty, loc);
                    
                     eventAdjustVisuals.Set ();
